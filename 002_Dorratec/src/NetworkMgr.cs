@@ -139,6 +139,13 @@ public class NetworkMgr : Singleton<NetworkMgr> {
         return m_bFailedConnection;
     }
 
+    // チャット受信(Chat.csから。type 1はプレイヤーの発言)
+    [RPC]
+    void RecvChat(string str, int type)
+    {
+        ChatLog.Instance.Add(str, type == 1 ? Color.white : Color.yellow);
+    }
+
     void OnGUI()
     {
     }

@@ -103,7 +103,7 @@ namespace Dorratec
             obj.name = Utils.DeleteCloneString(obj.name);
             obj.transform.parent = Camera.main.transform;
 
-            if (Global.ePlayMode == enumPlayMode.LOCAL)
+            if (Global.ePlayMode == enumPlayMode.SINGLE)
             {
                 for (int i = 0; i < m_Stage.GetNumEvents(); i++)
                 {
@@ -511,7 +511,7 @@ namespace Dorratec
                     break;
                 case enumGameState.COMMUNICATE:
                     {
-                        if (Global.ePlayMode == enumPlayMode.LOCAL)
+                        if (Global.ePlayMode == enumPlayMode.SINGLE)
                         {
                             AI();
                             m_eState = enumGameState.RUN;
@@ -721,7 +721,7 @@ namespace Dorratec
                                     break;
                             }
 
-                            if (Global.ePlayMode == enumPlayMode.LOCAL)
+                            if (Global.ePlayMode == enumPlayMode.SINGLE)
                             {
                                 if (m_eResult == Result.WIN || m_eResult == Result.CLEAR)
                                 {
@@ -789,7 +789,7 @@ namespace Dorratec
                         if (m_GameCanvas.ClickedBack())
                         {
                             string nextSceneName = string.Empty;
-                            if (Global.ePlayMode == enumPlayMode.LOCAL)
+                            if (Global.ePlayMode == enumPlayMode.SINGLE)
                             {
                                 nextSceneName = "Title";
                             }
@@ -911,7 +911,7 @@ namespace Dorratec
                 }
             }
 
-            if (Global.ePlayMode == enumPlayMode.LOCAL)
+            if (Global.ePlayMode == enumPlayMode.SINGLE)
             {
                 if (m_GameCanvas.ClickedLeave())
                 {
