@@ -14,7 +14,7 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static string dataPath
 		{
-			get { return Path.Combine(Path.GetDirectoryName(typeof(Object).Assembly.Location), "Dorratec_Data"); }
+			get { return Path.Combine(Host.PlayerFolder, "Dorratec_Data"); }
 		}
 		public static void LoadLevel(string name) { Host.QueueLoad(name, false); }
 		public static void LoadLevelAdditive(string name) { Host.QueueLoad(name, true); }

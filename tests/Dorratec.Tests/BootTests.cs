@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Net;
+using Dorratec;
+using UnityEngine;
+using Xunit;
+
+public class BootTests : IDisposable
+{
+	const string Page = "<separator>\n{0}\nhttp://updates.example/tht/\nline one\nline two\n</separator>";
+	static readonly string SavePath = Utils.GetApplicationPath() + "/save.dat";
+	readonly StringWriter m_Out = new StringWriter();
+	readonly TextWriter m_Console = Console.Out;
+
+	public BootTests()
+	{
+		Host.Reset();
+		File.Delete(SavePath);
+		Console.SetOut(m_Out);
+	}
+
+	public void Dispose()
+	{
+		Console.SetOut(m_Console);
+		File.Delete(SavePath);
+	}
+
+	// Runs the Start scene with the update site serving a page of that version.
+	void Boot(string version)
+	{
+		using (var site = new UpdateSite(0, string.Format(Page, version)))
+		{
+			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + site.Port + "/");
+			Application.LoadLevel("Start");
+			Host.Frames(5);
+		}
+	}
+
+	[Fact]
+	public void WithoutLicenceTheRefusalIsShownAndOkQuits()
+	{
+		Assert.False(File.Exists(Utils.GetApplicationPath() + "/License.dat"));
+		Boot("2.00");
+
+		Assert.Contains("ライセンス認証に失敗しました。", Host.Screen());
+		Assert.Equal("line one" + Environment.NewLine + "line two" + Environment.NewLine, Global.strAnnounce);
+		Assert.DoesNotContain("OpenURL", m_Out.ToString());
+		Assert.False(Host.HasQuit);
+		Host.Click("button_ok");
+		Host.Frames(3);
+		Assert.True(Host.HasQuit);
+		Assert.Equal("Start", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ANewerVersionOpensItsUrl()
+	{
+		Boot("2.01");
+		Assert.Contains("新しいバージョンが公開されています。", Host.Screen());
+		Assert.Contains("OpenURL http://updates.example/tht/", m_Out.ToString());
+	}
+
+	[Fact]
+	public void FailedUpdateCheckIsReported()
+	{
+		WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1/");
+		Application.LoadLevel("Start");
+		Host.Frames(5);
+		Assert.Contains("バージョン情報の取得に失敗しました。", Host.Screen());
+	}
+
+	[Fact]
+	public void APenaltyLowersEveryCharacterButNotBelowZeroAndIsCleared()
+	{
+		GameSettings.Load();
+		GameSettings.nDisconnectPenalty = -5;
+		GameSettings.m_UnitData[0].point = 3;
+		GameSettings.m_UnitData[1].point = 20;
+		GameSettings.Save();
+
+		Boot("2.00");
+		Assert.Contains("アイコンポイントに-5のペナルティが科せられます。", Host.Screen());
+		GameSettings.m_UnitData[1].point = 0;
+		GameSettings.Load();
+		Assert.Equal(0, GameSettings.nDisconnectPenalty);
+		Assert.Equal(0, GameSettings.m_UnitData[0].point);
+		Assert.Equal(15, GameSettings.m_UnitData[1].point);
+	}
+
+	[Fact]
+	public void LogoGoesToTitleAfterThreeSecondsOrAtOnceOnAKey()
+	{
+		Application.LoadLevel("Logo");
+		Host.Frames(170);
+		Assert.Equal("Logo", Application.loadedLevelName);
+		Host.Frames(40);
+		Assert.Equal("Title", Application.loadedLevelName);
+
+		Host.Reset();
+		Application.LoadLevel("Logo");
+		Host.Frames(2);
+		Host.Key(KeyCode.A);
+		Host.Frames(20);
+		Assert.Equal("Title", Application.loadedLevelName);
+	}
+}
