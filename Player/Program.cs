@@ -60,7 +60,10 @@ static class Program
 		{
 			case "frames": waitFrames = int.Parse(w[1]) - 1; break;
 			case "until": untilScene = w[1]; waitFrames = 30 * 60; break;
-			case "click": Host.Click(rest); break;
+			case "click": // NAME [N]: the N-th (0-based) of the buttons of that name
+				int n, sp = rest.LastIndexOf(' ');
+				if (sp > 0 && int.TryParse(rest.Substring(sp + 1), out n)) Host.Click(rest.Substring(0, sp), n); else Host.Click(rest);
+				break;
 			case "type": Host.Type(w[1], w.Length > 2 ? w[2] : string.Empty); break;
 			case "set": Host.Set(w[1], w[2]); break;
 			case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1])); break;
@@ -72,7 +75,8 @@ static class Program
 			case "press": Host.Press(int.Parse(w[1])); break;
 			case "release": Host.Release(int.Parse(w[1])); break;
 			case "tap": Host.Press(int.Parse(w[1])); release = int.Parse(w[1]); break;
-			case "axis": Host.Axis(w[1], float.Parse(w[2], Inv)); break;
+			// Axis names have spaces ("Mouse X"): the value is the last word.
+			case "axis": Host.Axis(rest.Substring(0, rest.LastIndexOf(' ')), float.Parse(rest.Substring(rest.LastIndexOf(' ') + 1), Inv)); break;
 			case "gui": Host.Gui(rest); break;
 			case "guitext": Host.GuiText(w[1], w.Length > 2 ? w[2] : string.Empty); break;
 			case "send":

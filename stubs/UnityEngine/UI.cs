@@ -62,22 +62,45 @@ namespace UnityEngine
 {
     public static partial class Host
     {
-        // The one the EventSystem would hit: active, enabled, interactable, of that name, created last.
-        static T Target<T>(string name) where T : Selectable
+        // The active, enabled, interactable ones of that name (or ending in that path, "Selector_Mode/Right"),
+        // in creation order; the EventSystem hits the one created last.
+        static List<T> Targets<T>(string name) where T : Selectable
         {
-            T found = null;
+            var found = new List<T>();
             foreach (var go in AllObjects)
-                if (go && go.name == name && go.activeInHierarchy)
+                if (go && ("/" + PathOf(go.transform)).EndsWith("/" + name) && go.activeInHierarchy)
                     foreach (var c in go.GetComponents<T>())
-                        if (c.enabled && c.interactable) found = c;
+                        if (c.enabled && c.interactable) found.Add(c);
             return found;
         }
+
+        static T Target<T>(string name) where T : Selectable { var all = Targets<T>(name); return all.Count > 0 ? all[all.Count - 1] : null; }
 
         static void Miss(string what, string name) { Console.WriteLine("(no active interactable " + what + " named " + name + ")"); }
 
         public static void Click(string name)
         {
-            Enqueue(() => { var b = Target<Button>(name); if (b) b.onClick.Invoke(); else Miss("Button", name); });
+            Enqueue(() => { var b = Target<Button>(name) ?? Labelled(name); if (b) b.onClick.Invoke(); else Miss("Button", name); });
+        }
+
+        // The index-th (0-based, creation order) of the Buttons that share that name.
+        public static void Click(string name, int index)
+        {
+            Enqueue(() => { var all = Targets<Button>(name); if (index >= 0 && index < all.Count) all[index].onClick.Invoke(); else Miss("Button", name + " " + index); });
+        }
+
+        // Else the button that a player reads by its label: a Text on it or below it, created last.
+        static Button Labelled(string label)
+        {
+            Button found = null;
+            foreach (var go in AllObjects)
+                if (go && go.activeInHierarchy)
+                    foreach (var t in go.GetComponents<Text>())
+                    {
+                        var b = t.enabled && t.text == label ? go.GetComponentInParent<Button>() : null;
+                        if (b && b.enabled && b.interactable) found = b;
+                    }
+            return found;
         }
 
         public static void Type(string name, string text)
