@@ -34,7 +34,7 @@ static class Program
 		{
 			string line;
 			if (release >= 0) { Host.Release(release); release = -1; }
-			else if (untilScene != null) { if (Application.loadedLevelName == untilScene || waitFrames-- <= 0) untilScene = null; }
+			else if (untilScene != null) { if (Application.loadedLevelName == untilScene || waitFrames-- <= 0) { untilScene = null; waitFrames = 0; } }
 			else if (waitFrames > 0) waitFrames--;
 			else if (lines.TryTake(out line))
 			{

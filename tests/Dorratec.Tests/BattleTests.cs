@@ -72,6 +72,9 @@ public class BattleTests : IDisposable
 	{
 		Enter("Stage_VSAlice", enumGameMode.NORMAL);
 		Tap(1, -2);
+		Host.Click("button_ok");
+		Host.Frames(2);
+		Assert.Contains("キャラクターの行動を確定させてください。", Host.Screen());
 		Tap(0, -2);
 		Tap(0, -1);
 		Host.Click("魔弾");
@@ -84,6 +87,26 @@ public class BattleTests : IDisposable
 		Assert.Contains("start attack : Unit_mrs, delay=1+1", log);
 		Assert.Equal(I(0, -1), U("mrs").GetIndex());
 		Assert.Equal(90 - 15, U("alc").GetHP());
+	}
+
+	[Fact]
+	public void AShotStopsBeforeAHigherColumnAndSparesTheUnitBehindIt()
+	{
+		Enter("Stage_VSAlice", enumGameMode.NORMAL);
+		Unit alc = U("alc");
+		alc.SetIndex(I(-1, 1));
+		alc.SetPosition(Utils.IndexToGroundPosition(I(-1, 1)));
+		U("rmu").SetActData(new List<INT3>(), 0, I(-1, 2));
+		U("mrs").SetActData(new List<INT3>(), 0, I(1, 2));
+		Ready("alc");
+		Assert.Equal(90, alc.GetHP());
+
+		// Along a free line the shot hits the first unit in its way.
+		U("mrs").SetActData(new List<INT3>(), 0, I(1, 2));
+		alc.SetIndex(I(1, 1));
+		alc.SetPosition(Utils.IndexToGroundPosition(I(1, 1)));
+		Ready("alc");
+		Assert.Equal(90 - 15, alc.GetHP());
 	}
 
 	[Fact]
@@ -194,5 +217,18 @@ public class BattleTests : IDisposable
 		Host.Frames(5);
 		Assert.Contains("p_UI_result/result: クリア", Host.Screen());
 		Assert.True(GameSettings.m_Quests[0].cleared);
+	}
+
+	[Fact]
+	public void MaxSpSpawnsFullAndTheLeaveWindowGoesBackToTitle()
+	{
+		Enter("Stage_AttackTutorial", enumGameMode.GOAL);
+		Assert.Equal(100, U("rmu").GetSP());
+		Assert.Equal(10, U("sha").GetSP());
+		Host.Click("backButton");
+		Host.Frames(2);
+		Host.Click("button_yes");
+		Host.Frames(40);
+		Assert.Equal("Title", Application.loadedLevelName);
 	}
 }

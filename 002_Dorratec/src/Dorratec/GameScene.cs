@@ -2255,7 +2255,7 @@ namespace Dorratec
             {
                 shortestIndex = toWall;
             }
-            if (dist3 > dist1)
+            if (Mathf.Min(dist2, dist3) > dist1)
             {
                 shortestIndex = toUnit;
             }
