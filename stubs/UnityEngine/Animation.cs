@@ -75,7 +75,6 @@ namespace UnityEngine
 		public AnimationState this[string name] { get { return Find(name); } }
 		public AnimationClip GetClip(string name) { AnimationState s = Find(name); return s == null ? null : s.clip; }
 		public bool isPlaying { get { return States.Exists(s => s.playing); } }
-		public bool IsPlaying(string name) { AnimationState s = Find(name); return s != null && s.playing; }
 		public IEnumerator GetEnumerator() { return States.GetEnumerator(); }
 
 		// Stops the others; a state that already plays goes on without rewinding, as in Unity.
@@ -111,12 +110,10 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		string m_Name;
-		internal AnimatorStateInfo(string name, float length, float normalizedTime) { m_Name = name; this.length = length; this.normalizedTime = normalizedTime; }
+		internal AnimatorStateInfo(float length, float normalizedTime) { this.length = length; this.normalizedTime = normalizedTime; }
 		public float length { get; private set; }
 		// Goes past 1 after the first play: its whole part counts the loops.
 		public float normalizedTime { get; private set; }
-		public bool IsName(string name) { return m_Name == name; }
 	}
 
 	public sealed class Animator : Behaviour
@@ -138,7 +135,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			if (m_State == null) return new AnimatorStateInfo();
-			return new AnimatorStateInfo(m_State.name, m_State.length, (Time.time - m_Start) / m_State.length);
+			return new AnimatorStateInfo(m_State.length, (Time.time - m_Start) / m_State.length);
 		}
 	}
 

@@ -30,15 +30,14 @@ namespace UnityEngine
 		internal static readonly List<KeyCode> s_PendingKeys = new List<KeyCode>();
 		internal static readonly List<int> s_PendingPress = new List<int>(), s_PendingRelease = new List<int>();
 		internal static readonly Dictionary<string, float> s_PendingAxes = new Dictionary<string, float>();
-		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>();
 		static readonly HashSet<int> s_Buttons = new HashSet<int>(), s_ButtonsDown = new HashSet<int>(), s_ButtonsUp = new HashSet<int>();
 		static Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
-		// A key given by the host is down in the next frame and up in the one after.
+		// A key given by the host is down in the next frame and released in the one after.
 		internal static void BeginFrame()
 		{
-			s_Up.Clear();
-			foreach (KeyCode k in s_Down) { s_Held.Remove(k); s_Up.Add(k); }
+			foreach (KeyCode k in s_Down) s_Held.Remove(k);
 			s_Down.Clear();
 			foreach (KeyCode k in s_PendingKeys) { s_Held.Add(k); s_Down.Add(k); }
 			s_PendingKeys.Clear();
@@ -53,7 +52,7 @@ namespace UnityEngine
 		}
 		internal static void Reset()
 		{
-			foreach (var set in new[] { s_Held, s_Down, s_Up }) set.Clear();
+			foreach (var set in new[] { s_Held, s_Down }) set.Clear();
 			foreach (var set in new[] { s_Buttons, s_ButtonsDown, s_ButtonsUp }) set.Clear();
 			s_PendingKeys.Clear();
 			s_PendingPress.Clear();
@@ -68,7 +67,6 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
 		public static bool GetKey(string name) { return s_Held.Any(k => k.ToString().ToLowerInvariant() == name); }
 		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
 		public static bool GetMouseButton(int button) { return s_Buttons.Contains(button); }
 		public static bool GetMouseButtonDown(int button) { return s_ButtonsDown.Contains(button); }
 		public static bool GetMouseButtonUp(int button) { return s_ButtonsUp.Contains(button); }
@@ -148,7 +146,6 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public bool isDone { get { return m_Done; } }
 		public string error { get { return m_Done ? m_Error : null; } }
-		public byte[] bytes { get { return m_Done ? m_Bytes : null; } }
 		public string text { get { return m_Done && m_Bytes != null ? System.Text.Encoding.UTF8.GetString(m_Bytes) : string.Empty; } }
 	}
 }

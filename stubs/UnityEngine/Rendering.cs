@@ -96,7 +96,6 @@ namespace UnityEngine
 		public void SetColor(string propertyName, Color color) { m_Values[propertyName] = color; }
 		public Color GetColor(string propertyName) { return Get<Color>(propertyName); }
 		public void SetFloat(string propertyName, float value) { m_Values[propertyName] = value; }
-		public float GetFloat(string propertyName) { return Get<float>(propertyName); }
 		public void SetVector(string propertyName, Vector4 vector) { m_Values[propertyName] = vector; }
 		public Vector4 GetVector(string propertyName) { return Get<Vector4>(propertyName); }
 		T Get<T>(string propertyName) { object v; return m_Values.TryGetValue(propertyName, out v) && v is T ? (T)v : default(T); }
@@ -124,7 +123,6 @@ namespace UnityEngine
 
 		Color[] Pixels { get { return m_Pixels ?? (m_Pixels = new Color[width * height]); } }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = color; }
-		public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		// Uploads the pixels to the GPU in Unity; here they are already where they are read.
 		public void Apply() { }
 		// Nothing is drawn, so the screen that is read is black.
@@ -155,7 +153,6 @@ namespace UnityEngine
 	public sealed class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get { return new Rect(0, 0, texture.width, texture.height); } }
 		internal static Sprite FromTexture(Texture2D texture) { return new Sprite { texture = texture }; }
 	}
 
