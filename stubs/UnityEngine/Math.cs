@@ -1,4 +1,4 @@
-// Stand-in for Unity's math value types (Mathf, vectors, Quaternion, Matrix4x4, Color, Rect, Ray, Random),
+// Stand-in for Unity's math value types (Mathf, vectors, Quaternion, Color, Rect, Ray, Random),
 // with Unity's semantics: degrees, left-handed Y-up axes, Euler order Z, X, Y.
 using System;
 using System.Globalization;

@@ -7,25 +7,13 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class BattleTests : IDisposable
+public class BattleTests : GameTest
 {
-	static readonly string SavePath = Utils.GetApplicationPath() + "/save.dat";
-	readonly StringWriter m_Out = new StringWriter();
-	readonly TextWriter m_Console = Console.Out;
 	int m_nTurn;
 
 	public BattleTests()
 	{
-		Host.Reset();
-		File.Delete(SavePath);
 		foreach (GameSettings.Quest q in GameSettings.m_Quests) q.cleared = false;
-		Console.SetOut(m_Out);
-	}
-
-	public void Dispose()
-	{
-		Console.SetOut(m_Console);
-		File.Delete(SavePath);
 	}
 
 	// Enters a quest's stage as Canvas_Single does.

@@ -5,25 +5,9 @@ using Dorratec;
 using UnityEngine;
 using Xunit;
 
-public class BootTests : IDisposable
+public class BootTests : GameTest
 {
 	const string Page = "<separator>\n{0}\nhttp://updates.example/tht/\nline one\nline two\n</separator>";
-	static readonly string SavePath = Utils.GetApplicationPath() + "/save.dat";
-	readonly StringWriter m_Out = new StringWriter();
-	readonly TextWriter m_Console = Console.Out;
-
-	public BootTests()
-	{
-		Host.Reset();
-		File.Delete(SavePath);
-		Console.SetOut(m_Out);
-	}
-
-	public void Dispose()
-	{
-		Console.SetOut(m_Console);
-		File.Delete(SavePath);
-	}
 
 	// Runs the Start scene with the update site serving a page of that version.
 	void Boot(string version)

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using Dorratec;
@@ -13,12 +15,9 @@ using Xunit;
 
 // J9-J13. Where a job needs both peers, the other one is a Player process (built beside the tests)
 // driven through its standard input; everything else goes through Host alone.
-public class NetworkTests : IDisposable
+public class NetworkTests : GameTest
 {
-	static readonly string SavePath = Utils.GetApplicationPath() + "/save.dat";
 	readonly string m_Hosts = Path.GetTempFileName();
-	readonly TextWriter m_Console = Console.Out;
-	readonly StringWriter m_Out = new StringWriter();
 	readonly int m_Port;
 	Peer m_Peer;
 
@@ -29,20 +28,14 @@ public class NetworkTests : IDisposable
 		m_Port = ((IPEndPoint)l.LocalEndpoint).Port;
 		l.Stop();
 		Environment.SetEnvironmentVariable("DORRATEC_MASTERSERVER", m_Hosts);
-		Host.Reset();
-		File.Delete(SavePath);
+		GameSettings.Load();   // the defaults
 		GameSettings.strPlayerName = "Tester";
-		GameSettings.strIcon = "rmu";
-		GameSettings.m_UnitData.ForEach(u => u.point = 0);
-		Console.SetOut(m_Out);
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
-		Console.SetOut(m_Console);
 		if (m_Peer != null) m_Peer.Dispose();
-		Host.Reset();
-		File.Delete(SavePath);
+		base.Dispose();
 		File.Delete(m_Hosts);
 	}
 
@@ -68,40 +61,50 @@ public class NetworkTests : IDisposable
 		public void Dispose() { try { m_Process.Kill(); } catch (Exception) { } m_Process.Dispose(); }
 	}
 
-	// Runs frames until done (network messages arrive between them), 30 s at most.
-	static void Until(Func<bool> done)
+	// Runs frames about as the Player paces them until done (network messages arrive between them), 30 s at most.
+	static void Until(Func<bool> done, [CallerLineNumber] int line = 0)
 	{
 		var clock = Stopwatch.StartNew();
 		while (!done())
 		{
-			Assert.True(clock.ElapsedMilliseconds < 30000, "timed out");
+			Assert.True(clock.ElapsedMilliseconds < 30000, "timed out at line " + line);
 			Host.Frame();
-			Thread.Sleep(5);
+			Thread.Sleep(15);
 		}
 	}
 
 	static GameObject Find(string name) { return GameObject.Find(name); }
 
-	[Fact]
-	public void ACreatedRoomIsListedAndJoinedWithItsPasswordAndBothReachSelect()
+	// The peer creates a room; this player opens the lobby and sees it.
+	void PeerRoom()
 	{
 		m_Peer = new Peer("Title", m_Hosts, "frames 10", "click button_online", "frames 30", "type roomNameField Room1",
 			"type passwordField secret", "type portField " + m_Port, "frames 2", "click button_CreateRoom");
 		Until(() => m_Peer.Log.Contains("ChangeScene Select"));
-
 		Application.LoadLevel("Title");
 		Host.Frames(2);
 		Host.Click("button_online");
 		Until(() => Host.Screen().Contains("p_UI_Room(Clone)/roomName: Room1"));
+	}
+
+	void Join()
+	{
+		Host.Type("passwordField", "secret");
+		Host.Frames(2);
+		Host.Click("button_EnterRoom");
+		Until(() => Application.loadedLevelName == "Select" && m_Peer.Log.Contains("OnPlayerConnected"));
+	}
+
+	[Fact]
+	public void ACreatedRoomIsListedAndJoinedWithItsPasswordAndBothReachSelect()
+	{
+		PeerRoom();
 		Assert.Contains("p_UI_Room(Clone)/playerName: PlayerName", Host.Screen());
 		Assert.Equal("rmu_0", Find("icon_image").GetComponent<RawImage>().texture.name);
 		Host.Type("passwordField", "wrong");
 		Host.Frames(2);
 		Assert.False(Find("button_EnterRoom").GetComponent<Button>().interactable);
-		Host.Type("passwordField", "secret");
-		Host.Frames(2);
-		Host.Click("button_EnterRoom");
-		Until(() => Application.loadedLevelName == "Select" && m_Peer.Log.Contains("OnPlayerConnected"));
+		Join();
 		Assert.True(Network.isClient);
 	}
 
@@ -220,5 +223,89 @@ public class NetworkTests : IDisposable
 		Host.Frames(2);
 		Assert.Equal("Tester : hello", Singleton<ChatLog>.Instance.GetLog()[0].str);
 		Until(() => { m_Peer.Send("screen"); Thread.Sleep(50); return m_Peer.Log.Contains("[gui] Tester : hello"); });
+	}
+
+	static void Tap(int x, int z)
+	{
+		Host.Point(Utils.IndexToGroundPosition(new INT3(x, 0, z)));
+		Host.Press(0);
+		Host.Frame();
+		Host.Release(0);
+		Host.Frames(2);
+	}
+
+	static string Act(int unit, int z) { return unit + ",1,-1,0,0,0," + "0,0," + z + ",0,0,0,0,0,0\n"; }
+
+	[Fact]
+	public void APlannedTurnRunsOnBothPeersAndLeavingLosesThePointsOfTheRanks()
+	{
+		GameSettings.strIcon = "mrs";
+		GameSettings.m_UnitData.ForEach(u => u.point = 100);   // rank 2 against the room's 0
+		PeerRoom();
+		Join();
+		m_Peer.Send("frames 90", "point 0 0.45 2.5", "press 0", "frames 2", "point -1.8 0 2.55", "frames 5", "release 0", "frames 30", "click ButtonReady");
+		Host.Frames(60);
+		Host.Click("Selector_Stage/Right");   // the flat forest
+		PlaceUnit(-1.8f);
+		Host.Click("ButtonReady");
+		Until(() => m_Out.ToString().Contains("Turn 0 ") && m_Peer.Log.Contains("Turn 0 "));
+		Assert.Equal(-3, GameSettings.nDisconnectPenalty);   // a loss now: 0 - 2 - 1
+		Host.Frames(60);   // the camera settles
+		var units = UnityEngine.Object.FindObjectsOfType<Unit>();
+		Unit mine = units.Single(u => u.GetTeam() == 1), other = units.Single(u => u.GetTeam() == 0);
+
+		Tap(0, 2);   // this player's character, one step forward, no spell
+		for (int i = 0; i < mine.GetMobility(); i++) Tap(0, 1);
+		Host.Click("なにもしない");
+		Host.Frames(2);
+		Host.Click("button_ok");
+		Host.Frames(2);
+		// Lines as the peer's RecvActData would bring them, here only.
+		Action<int, int, string> recv = (turn, num, csv) => typeof(GameScene).GetMethod("RecvActData", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(Find("GameScene").GetComponent<GameScene>(), new object[] { turn, num, csv });
+		recv(1, 1, Act(0, -1));                  // another turn
+		recv(0, 2, "0,1,-1\n" + Act(1, 0));      // a short line, a unit of this side
+		Assert.Empty(other.GetGlobalMoveList());
+		Assert.Equal(new INT3(0, 0, 1), mine.GetGlobalMoveList().Last());
+		recv(0, 1, Act(0, -1));
+		Assert.Equal(new[] { new INT3(0, 0, -1) }, other.GetGlobalMoveList());
+
+		m_Peer.Send("click button_ok");   // the peer plans nothing: its own act data replaces that line
+		Until(() => m_Out.ToString().Contains("Turn 1 ") && m_Peer.Log.Contains("Turn 1 "));
+		Assert.Equal(new INT3(0, 0, 1), mine.GetIndex());
+		Assert.Equal(new INT3(0, 0, -2), other.GetIndex());
+		Assert.Contains("start move : " + mine.name, m_Peer.Log);
+
+		Host.Click("Canvas_Game/backButton");
+		Host.Frames(2);
+		Host.Click("button_yes");
+		Until(() => Host.Screen().Contains("result: 敗北"));
+		Host.Click("p_UI_result/backButton");
+		Host.Frames(2);
+		Until(() => { m_Peer.Send("screen"); Thread.Sleep(50); return m_Peer.Log.Contains("result: 勝利"); });
+		GameSettings.Load();
+		var data = GameSettings.m_UnitData[Global.nSelectedUnits[4]];
+		Assert.Equal(new[] { 97, 1, 1, 0 }, new[] { data.point, data.join, data.lose, GameSettings.nDisconnectPenalty });
+	}
+
+	[Fact]
+	public void AWinAgainstAHigherRankEarnsMoreAndThePenaltyIsClearedAtTheEnd()
+	{
+		EnterSelectAsServer();
+		Global.ePlayMode = enumPlayMode.NETWORK;
+		Global.eGameMode = enumGameMode.NORMAL;
+		Global.nOthersIconRank = 2;
+		Global.nSelectedUnits = new[] { 0, -1, -1, -1, 1, -1, -1, -1 };
+		Singleton<SceneMgr>.Instance.ChangeScene("Game", "Stage_Heaven");
+		Until(() => Application.loadedLevelName == "Game");
+		Assert.Equal(-1, GameSettings.nDisconnectPenalty);   // a loss now: min(-1, 2 - 0 - 1)
+
+		// Nobody is connected to this server: the other player has gone, a win worth 2 - 0 + 1.
+		Until(() => Host.Screen().Contains("result: 勝利"));
+		Host.Click("p_UI_result/backButton");
+		Host.Frames(2);
+		GameSettings.Load();
+		var rmu = GameSettings.m_UnitData[0];
+		Assert.Equal(new[] { 3, 1, 1, 0 }, new[] { rmu.point, rmu.join, rmu.win, GameSettings.nDisconnectPenalty });
 	}
 }

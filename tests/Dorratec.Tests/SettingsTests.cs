@@ -4,21 +4,8 @@ using Dorratec;
 using UnityEngine;
 using Xunit;
 
-public class SettingsTests : IDisposable
+public class SettingsTests : GameTest
 {
-	static readonly string SavePath = Utils.GetApplicationPath() + "/save.dat";
-
-	public SettingsTests()
-	{
-		Host.Reset();
-		File.Delete(SavePath);
-	}
-
-	public void Dispose()
-	{
-		File.Delete(SavePath);
-	}
-
 	[Fact]
 	public void SaveThenLoadRestoresSettingsAndStatsThroughTheEncryptedFile()
 	{

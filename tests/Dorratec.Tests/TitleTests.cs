@@ -9,25 +9,11 @@ using UnityEngine.UI;
 using Xunit;
 
 // J3-J7: the Title scene's menu and its windows, driven as a player clicks them.
-public class TitleTests : IDisposable
+public class TitleTests : GameTest
 {
-	static readonly string SavePath = Utils.GetApplicationPath() + "/save.dat";
-	readonly StringWriter m_Out = new StringWriter();
-	readonly TextWriter m_Console = Console.Out;
-
 	public TitleTests()
 	{
-		Host.Reset();
-		File.Delete(SavePath);
-		Console.SetOut(m_Out);
 		GameSettings.Load();			// the defaults, as StartScene reads them without a save.dat
-	}
-
-	public void Dispose()
-	{
-		Console.SetOut(m_Console);
-		Host.Reset();
-		File.Delete(SavePath);
 	}
 
 	static void Title() { Application.LoadLevel("Title"); Host.Frames(3); }

@@ -8,22 +8,8 @@ using Elbedor;
 using UnityEngine;
 using Xunit;
 
-public class ToolTests : IDisposable
+public class ToolTests : GameTest
 {
-	readonly StringWriter m_Out = new StringWriter();
-	readonly TextWriter m_Console = Console.Out;
-
-	public ToolTests()
-	{
-		Host.Reset();
-		Console.SetOut(m_Out);
-	}
-
-	public void Dispose()
-	{
-		Console.SetOut(m_Console);
-	}
-
 	static void Load(string scene) { Application.LoadLevel(scene); Host.Frames(2); }
 	static Transform Get(string name) { return GameObject.Find(name).transform; }
 	static void Seconds(float s) { Host.Frames((int)Math.Round(s * 60)); }
