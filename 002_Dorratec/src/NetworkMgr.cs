@@ -124,7 +124,7 @@ public class NetworkMgr : Singleton<NetworkMgr> {
 
     void OnFailedToConnect(NetworkConnectionError error) {
 
-        DorratecUI.Instance.MessageBox("ネットワークa接続に失敗しました。", false);
+        DorratecUI.Instance.MessageBox("ネットワーク接続に失敗しました。", false);
         m_bFailedConnection = true;
         Debug.Log("OnFailedToConnect " + error);
     }

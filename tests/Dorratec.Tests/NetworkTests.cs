@@ -204,7 +204,7 @@ public class NetworkTests : GameTest
 	}
 
 	[Fact]
-	public void DirectConnectToLoopbackReachesSelectOnBothAndChatReachesBoth()
+	public void DirectConnectToLoopbackReachesSelectOnBothChatReachesBothAndReadyStartsANetworkGame()
 	{
 		m_Peer = new Peer("P2P", m_Hosts, "frames 2", "guitext 10800 " + m_Port, "frames 2", "gui Host");
 		Until(() => m_Peer.Log.Contains("ChangeScene Select"));
@@ -223,6 +223,14 @@ public class NetworkTests : GameTest
 		Host.Frames(2);
 		Assert.Equal("Tester : hello", Singleton<ChatLog>.Instance.GetLog()[0].str);
 		Until(() => { m_Peer.Send("screen"); Thread.Sleep(50); return m_Peer.Log.Contains("[gui] Tester : hello"); });
+
+		m_Peer.Send("frames 90", "point 0 0.45 2.5", "press 0", "frames 2", "point -1.8 0 2.55", "frames 5", "release 0", "frames 30", "click ButtonReady");
+		Host.Frames(60);
+		PlaceUnit(-1.8f);
+		Host.Click("ButtonReady");
+		Until(() => m_Out.ToString().Contains("Turn 0 ") && m_Peer.Log.Contains("Turn 0 "));
+		Assert.Equal(new[] { 0, 1 }, UnityEngine.Object.FindObjectsOfType<Unit>().Select(u => u.GetTeam()).OrderBy(t => t));
+		Assert.Contains("penalty=-1", m_Peer.Log);   // the peer plays a network game too: it saved its penalty
 	}
 
 	static void Tap(int x, int z)
@@ -306,6 +314,6 @@ public class NetworkTests : GameTest
 		Host.Frames(2);
 		GameSettings.Load();
 		var rmu = GameSettings.m_UnitData[0];
-		Assert.Equal(new[] { 3, 1, 1, 0 }, new[] { rmu.point, rmu.join, rmu.win, GameSettings.nDisconnectPenalty });
+		Assert.Equal(new[] { 3, 1, 1, 0, 1, 1 }, new[] { rmu.point, rmu.join, rmu.win, GameSettings.nDisconnectPenalty, GameSettings.nTotalGame, GameSettings.nTotalWin });
 	}
 }

@@ -14,12 +14,14 @@ public class SettingsTests : GameTest
 		GameSettings.fSEVolume = 0.25f;
 		GameSettings.bVignettingEnable = false;
 		GameSettings.m_UnitData[3].win = 7;
+		GameSettings.nTotalLose = 2;
 		GameSettings.m_Quests[2].cleared = true;
 		GameSettings.Save();
 
 		Assert.DoesNotContain("Tester", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(SavePath)));
 		GameSettings.strPlayerName = "other";
 		GameSettings.m_UnitData[3].win = 0;
+		GameSettings.nTotalLose = 0;
 		GameSettings.m_Quests[2].cleared = false;
 		GameSettings.Load();
 
@@ -28,6 +30,7 @@ public class SettingsTests : GameTest
 		Assert.Equal(0.25f, Common.GetSEVolume());
 		Assert.False(GameSettings.bVignettingEnable);
 		Assert.Equal(7, GameSettings.m_UnitData[3].win);
+		Assert.Equal(2, GameSettings.nTotalLose);
 		Assert.True(GameSettings.m_Quests[2].cleared);
 	}
 

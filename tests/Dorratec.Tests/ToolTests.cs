@@ -75,7 +75,7 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
-	public void HowToClicksAddGustsThatTheGrassReads()
+	public void HowToClicksAddGustsThatTheGrassReadsAndTheWheelZooms()
 	{
 		Load("HowTo");
 		Material[] grass = Enumerable.Range(0, 4).Select(i => GameObject.Find("grass" + i).renderer.material).ToArray();
@@ -93,6 +93,10 @@ public class ToolTests : GameTest
 		}
 		Assert.True(strongest > 1, "no gust reached the grass");
 		Assert.All(grass, m => AssertNear(calm, m.GetVector("_Wind")));
+
+		Host.Axis("Mouse ScrollWheel", -0.5f);
+		Host.Frame();
+		Assert.Equal(8, Camera.main.orthographicSize);   // the wheel zooms from 3
 	}
 
 	[Fact]

@@ -738,13 +738,20 @@ namespace Dorratec
                             else
                             {
                                 int point = 0;
+                                GameSettings.nTotalGame++;
                                 if (m_eResult == Result.WIN)
                                 {
                                     point = m_nPointWhenWin;
+                                    GameSettings.nTotalWin++;
                                 }
                                 if (m_eResult == Result.LOSE)
                                 {
                                     point = m_nPointWhenLose;
+                                    GameSettings.nTotalLose++;
+                                }
+                                if (m_eResult == Result.DRAW)
+                                {
+                                    GameSettings.nTotalDraw++;
                                 }
                                 m_ExamineesKey.ForEach((string key) =>
                                 {

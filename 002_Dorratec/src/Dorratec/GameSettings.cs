@@ -55,6 +55,10 @@ namespace Dorratec
 			str += "room_password=" + strPassword + Environment.NewLine;
 			str += "room_port=" + strPort + Environment.NewLine;
 			str += "penalty=" + nDisconnectPenalty + Environment.NewLine;
+			str += "total_game=" + nTotalGame + Environment.NewLine;
+			str += "total_win=" + nTotalWin + Environment.NewLine;
+			str += "total_lose=" + nTotalLose + Environment.NewLine;
+			str += "total_draw=" + nTotalDraw + Environment.NewLine;
 			for (int i = 0; i < m_UnitData.Count; ++i)
 			{
 				str += "join_" + m_UnitData[i].key + "=" + m_UnitData[i].join + Environment.NewLine;
@@ -134,6 +138,10 @@ namespace Dorratec
 			strPassword = Utils.GetHashValue(table, "room_password", string.Empty);
 			strPort = Utils.GetHashValue(table, "room_port", "10800");
 			nDisconnectPenalty = Utils.GetHashValue(table, "penalty", 0);
+			nTotalGame = Utils.GetHashValue(table, "total_game", 0);
+			nTotalWin = Utils.GetHashValue(table, "total_win", 0);
+			nTotalLose = Utils.GetHashValue(table, "total_lose", 0);
+			nTotalDraw = Utils.GetHashValue(table, "total_draw", 0);
 			str2 += "player_name = " + strPlayerName + Environment.NewLine;
 			str2 += "character_icon = " + strIcon + Environment.NewLine;
 			str2 += "bgm_volume = " + fBGMVolume + Environment.NewLine;
@@ -145,6 +153,10 @@ namespace Dorratec
 			str2 += "room_password = ***" + Environment.NewLine;
 			str2 += "room_port = " + strPort + Environment.NewLine;
 			str2 += "penalty = " + nDisconnectPenalty + Environment.NewLine;
+			str2 += "total_game = " + nTotalGame + Environment.NewLine;
+			str2 += "total_win = " + nTotalWin + Environment.NewLine;
+			str2 += "total_lose = " + nTotalLose + Environment.NewLine;
+			str2 += "total_draw = " + nTotalDraw + Environment.NewLine;
 			for (int i = 0; i < m_UnitData.Count; ++i)
 			{
 				m_UnitData[i].join = Utils.GetHashValue(table, "join_" + m_UnitData[i].key, 0);

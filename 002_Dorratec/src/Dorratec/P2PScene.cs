@@ -48,6 +48,7 @@ namespace Dorratec
 			case enumState.CONNECT:		// 接続中
 				if( Singleton<NetworkMgr>.Instance.IsConnected() )
 				{
+					Global.ePlayMode = enumPlayMode.NETWORK;
 					Singleton<SceneMgr>.Instance.ChangeScene( "Select" , string.Empty );
 				}
 				if( Singleton<NetworkMgr>.Instance.IsFailedConnection() )
