@@ -51,10 +51,9 @@ public class effect_spawner : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Moving runs before clean, so a destroyed instance is skipped this frame and removed in
-		// the same Update.
-		if(Move == true)Movef();
+		// clean runs first, so the live entries are packed at the front when Movef indexes them.
 		clean();
+		if(Move == true)Movef();
 	}
 	
 	public void createEffect(Vector3 eul){

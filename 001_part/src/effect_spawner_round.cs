@@ -48,8 +48,8 @@ public class effect_spawner_round : MonoBehaviour {
 		float r = y.z;
 		transform.eulerAngles = new Vector3(transform.eulerAngles.x,transform.eulerAngles.y,r);
 		
-		if(Move == true)Movef();
 		clean();
+		if(Move == true)Movef();
 	}
 	
 	public void createEffect(Vector3 eul){
@@ -83,8 +83,8 @@ public class effect_spawner_round : MonoBehaviour {
 		int n = 0;
 		foreach(GameObject ua in ins){
 			if(ua != null){
-				// Moves along each instance's own forward axis at its own speed.
-				ua.transform.position = ua.transform.position + (ua.transform.forward * speed_[n] * Time.deltaTime);
+				// Moves along each instance's ring direction, in the ring's plane, at its own speed.
+				ua.transform.position = ua.transform.position + (transform.TransformDirection(vec_[n]) * speed_[n] * Time.deltaTime);
 				speed_[n] = speed_[n] + (accel * Time.deltaTime);
 				if(dontGoBelowZero && speed_[n] < 0) speed_[n] = 0;
 				n++;//これが前にあったりするとnが本来より1大きくなって例外を吐かれる。

@@ -47,8 +47,8 @@ public class effect_spawner_singleVector : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if(Move == true)Movef();
 		clean();
+		if(Move == true)Movef();
 	}
 	
 	public void createEffect(Vector3 eul){

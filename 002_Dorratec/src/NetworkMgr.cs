@@ -79,10 +79,10 @@ public class NetworkMgr : Singleton<NetworkMgr> {
         m_bFailedConnection = false;
         return Network.Connect(IP, remotePort);
     }
-    public NetworkConnectionError Connect(HostData hostData)
+    public NetworkConnectionError Connect(HostData hostData, string password)
     {
         m_bFailedConnection = false;
-        return Network.Connect(hostData);
+        return Network.Connect(hostData, password);
     }
 
     public void Disconnect() {

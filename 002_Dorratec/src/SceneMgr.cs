@@ -90,12 +90,12 @@ public class SceneMgr : Singleton<SceneMgr>
                     Application.LoadLevelAdditive(m_StageName);
                 }
                 m_eState = enumState.FADEOUT;
-
+                break;
+            case enumState.FADEOUT:
+                // The level loads at the end of the LOAD frame, so messages resume from here.
                 // ネットワーク互換ない場所で使わないと意味ない
                 Network.isMessageQueueRunning = true;
                 Network.SetSendingEnabled(0, true);
-                break;
-            case enumState.FADEOUT:
                 // IsLoading becomes false as soon as the fade-out starts.
                 m_bLoading = false;
                 m_fFadeAlpha = Mathf.Lerp(1.0f, 0, m_fTime / fadeTime);
@@ -114,8 +114,8 @@ public class SceneMgr : Singleton<SceneMgr>
 
     public void ChangeScene(string name, string option = "")
     {
-        // Asking again for the current target scene does nothing.
-        if (name == m_NextSceneName)
+        // Asking again for the current target scene and stage does nothing.
+        if (name == m_NextSceneName && option == m_StageName)
         {
             return;
         }

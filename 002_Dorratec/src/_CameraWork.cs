@@ -93,13 +93,16 @@ public class _CameraWork : MonoBehaviour
                 move_X = movespeed * -1.0f * Time.deltaTime;
             }
 
-            // Moves this object in its own plane; the camera follows through pos because pos and
-            // posTo are snapped to it.
+            // Moves this object in its own plane and applies the world movement to current and
+            // target values, so easing in progress goes on.
+            Vector3 p = transform.position;
             transform.Translate(move_X, move_Y, 0, transform);
             CameraTarget.transform.Translate(move_X, move_Y, 0, transform);
-            // Setting both current and target values cancels any easing in progress.
-            pos = posTo = transform.position;
-            look = lookTo = CameraTarget.transform.position;
+            p = transform.position - p;
+            pos += p;
+            posTo += p;
+            look += p;
+            lookTo += p;
         }
     }
 

@@ -40,8 +40,8 @@ public class _HowTo : MonoBehaviour
 
 
         size -= Input.GetAxis("Mouse ScrollWheel") * 2.0f;
-        // Zoom size stays between 0 and 10.
-        size = Mathf.Clamp(size, 0.0f, 10.0f);
+        // Zoom size stays between 1 and 10.
+        size = Mathf.Clamp(size, 1.0f, 10.0f);
         MainCamera.orthographicSize = size;
     }
 }

@@ -38,8 +38,8 @@ public class cameraMove : MonoBehaviour {
         if (Input.GetAxis("Mouse ScrollWheel") != 0.0f)
         {
             // Scrolling up shrinks radius, which zooms in both the orbit distance and the
-            // orthographic size.
-            radius -= Input.GetAxis("Mouse ScrollWheel")*3.0f;
+            // orthographic size, down to 1 so the camera stays on its side of the target.
+            radius = Mathf.Max(radius - Input.GetAxis("Mouse ScrollWheel")*3.0f, 1.0f);
             Camera.main.orthographicSize = radius; 
         }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 public class test : MonoBehaviour
 {
 
-    public Quaternion   qt = new Quaternion();
+    public Quaternion   qt = Quaternion.identity;
 
     // Use this for initialization
     void Start()

@@ -147,6 +147,7 @@ namespace UnityEngine
 		public bool isDone { get { return m_Done; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public string text { get { return m_Done && m_Bytes != null ? System.Text.Encoding.UTF8.GetString(m_Bytes) : string.Empty; } }
+		public void Dispose() { m_Bytes = null; }
 	}
 }
 

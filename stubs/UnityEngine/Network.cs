@@ -17,7 +17,7 @@ namespace UnityEngine
     public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2, Connecting = 3 }
     public enum NetworkConnectionError
     {
-        NoError = 0, ConnectionFailed = 15, TooManyConnectedPlayers = 18,
+        NoError = 0, ConnectionFailed = 15, TooManyConnectedPlayers = 18, InvalidPassword = 23,
         AlreadyConnectedToAnotherServer = -1, CreateSocketOrThreadFailure = -2
     }
     public enum NetworkDisconnection { Disconnected = 19, LostConnection = 20 }
@@ -65,6 +65,7 @@ namespace UnityEngine
         public static bool isServer => peerType == NetworkPeerType.Server;
         public static bool isClient => peerType == NetworkPeerType.Client;
         public static bool isMessageQueueRunning { get; set; } = true;
+        public static string incomingPassword { get; set; } = "";
         public static NetworkPlayer[] connections => peers.Select(p => p.player).ToArray();
         internal static int maxPlayers => maxConnections;
         internal static int listenPort => ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -76,19 +77,20 @@ namespace UnityEngine
             try { l.Start(); }
             catch (SocketException e) { Debug.LogError("Failed to initialize network interface: " + e.Message); return NetworkConnectionError.CreateSocketOrThreadFailure; }
             listener = l; maxConnections = connections; nextIndex = 1; peerType = NetworkPeerType.Server;
-            Run(() => { for (;;) { var c = l.AcceptTcpClient(); inbox.Enqueue(() => Accept(l, c)); } });
+            // A client's first frame carries its password.
+            Run(() => { for (;;) { var c = l.AcceptTcpClient(); Run(() => { var r = new BinaryReader(c.GetStream()); r.ReadByte(); var pw = r.ReadString(); inbox.Enqueue(() => Accept(l, c, pw)); }); } });
             inbox.Enqueue(() => { if (listener == l) Host.Broadcast("OnServerInitialized"); });
             return NetworkConnectionError.NoError;
         }
 
-        public static NetworkConnectionError Connect(HostData hostData) => Connect(hostData.ip[0], hostData.port);
+        public static NetworkConnectionError Connect(HostData hostData, string password = "") => Connect(hostData.ip[0], hostData.port, password);
 
-        public static NetworkConnectionError Connect(string IP, int remotePort)
+        public static NetworkConnectionError Connect(string IP, int remotePort, string password = "")
         {
             if (peerType != NetworkPeerType.Disconnected) return NetworkConnectionError.AlreadyConnectedToAnotherServer;
             var p = attempt = new Peer { player = new NetworkPlayer(0, IP, remotePort) };
             peerType = NetworkPeerType.Connecting;
-            Run(() => Read(p, () => { if (!p.tcp.ConnectAsync(IP, remotePort).Wait(5000)) throw new TimeoutException(); }));
+            Run(() => Read(p, () => { if (!p.tcp.ConnectAsync(IP, remotePort).Wait(5000)) throw new TimeoutException(); p.Send(Frame('P', w => w.Write(password))); }));
             return NetworkConnectionError.NoError;
         }
 
@@ -131,6 +133,7 @@ namespace UnityEngine
             peerType = NetworkPeerType.Disconnected;
             while (inbox.TryDequeue(out _)) { }
             isMessageQueueRunning = true;
+            incomingPassword = "";
             muted.Clear();
             MasterServer.Reset();
         }
@@ -144,13 +147,14 @@ namespace UnityEngine
             listener?.Stop(); listener = null;
         }
 
-        static void Accept(TcpListener l, TcpClient c)
+        static void Accept(TcpListener l, TcpClient c, string password)
         {
             var ep = (IPEndPoint)c.Client.RemoteEndPoint;
             var p = new Peer { tcp = c, player = new NetworkPlayer(nextIndex++, ep.Address.ToString(), ep.Port) };
-            if (listener != l || peers.Count >= maxConnections)
+            if (listener != l || peers.Count >= maxConnections || password != incomingPassword)
             {
-                p.Send(Frame('X', w => w.Write((int)NetworkConnectionError.TooManyConnectedPlayers)));
+                var error = password != incomingPassword ? NetworkConnectionError.InvalidPassword : NetworkConnectionError.TooManyConnectedPlayers;
+                p.Send(Frame('X', w => w.Write((int)error)));
                 c.Close();
                 return;
             }
@@ -220,7 +224,7 @@ namespace UnityEngine
             foreach (var p in peers) if (p != from) p.Send(frame);
         }
 
-        // --- wire: one byte kind, then its fields. W welcome, X refused (error), B bye, R rpc (view, name, mode, args) ---
+        // --- wire: one byte kind, then its fields. P password (the client's first), W welcome, X refused (error), B bye, R rpc (view, name, mode, args) ---
         static byte[] Frame(char kind, Action<BinaryWriter> body = null)
         {
             var m = new MemoryStream();

@@ -208,6 +208,34 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void TheGoalRisesWithItsColumnAndAnotherStageReloadsTheGame()
+	{
+		Enter("Stage_MoveTutorial", enumGameMode.GOAL);
+		StageObject goal = Board().GetEvent(I(-2, 2));
+		Board().Uplift(I(-2, 2), 1);
+		Assert.Equal(new INT3(-2, 1, 2), goal.GetIndex());
+
+		SceneMgr.Instance.ChangeScene("Game", "Stage_VSMarisa");
+		bool paused = false;	// network messages wait while the level loads, at the end of a frame
+		for (int i = 0; i < 60; i++, Host.Frame()) paused |= !Network.isMessageQueueRunning;
+		Assert.True(paused);
+		Assert.NotNull(U("ntr"));
+		Assert.Null(U("sha"));
+	}
+
+	[Fact]
+	public void TheAiPlansWithNoOpposingUnitLeft()
+	{
+		Enter("Stage_VSAlice", enumGameMode.GOAL);		// a goal game goes on when one side is gone
+		U("rmu").SetHP(0);
+		U("mrs").SetHP(0);
+		Ready();
+		Ready();
+		Assert.Contains("Turn 2 ", m_Out.ToString());
+		Assert.DoesNotContain("Exception", m_Out.ToString());
+	}
+
+	[Fact]
 	public void MaxSpSpawnsFullAndTheLeaveWindowGoesBackToTitle()
 	{
 		Enter("Stage_AttackTutorial", enumGameMode.GOAL);

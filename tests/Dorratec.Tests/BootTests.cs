@@ -1,22 +1,36 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using Dorratec;
 using UnityEngine;
 using Xunit;
 
 public class BootTests : GameTest
 {
-	const string Page = "<separator>\n{0}\nhttp://updates.example/tht/\nline one\nline two\n</separator>";
+	const string Page = "<separator>\n{0}\n{1}\nline one\nline two\n</separator>";
 
-	// Runs the Start scene with the update site serving a page of that version.
-	void Boot(string version)
+	// Runs the Start scene with the update site serving a page of that version and link, until its check is done.
+	void Boot(string version, string url = "http://updates.example/tht/")
 	{
-		using (var site = new UpdateSite(0, string.Format(Page, version)))
+		using (var site = new UpdateSite(0, string.Format(Page, version, url)))
 		{
 			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + site.Port + "/");
 			Application.LoadLevel("Start");
-			Host.Frames(5);
+			Checked();
+		}
+	}
+
+	// Frames until the update check has logged its announce or shown its failure, 10 s at most.
+	void Checked()
+	{
+		var clock = Stopwatch.StartNew();
+		while (!m_Out.ToString().Contains("announce=") && !Host.Screen().Contains("バージョン情報の取得に失敗しました。") && clock.ElapsedMilliseconds < 10000)
+		{
+			Host.Frame();
+			Thread.Sleep(5);
 		}
 	}
 
@@ -37,11 +51,17 @@ public class BootTests : GameTest
 	}
 
 	[Fact]
-	public void ANewerVersionOpensItsUrl()
+	public void ANewerVersionOpensItsUrlOnlyOnTheUpdateSite()
 	{
 		Boot("2.01");
 		Assert.Contains("新しいバージョンが公開されています。", Host.Screen());
 		Assert.Contains("OpenURL http://updates.example/tht/", m_Out.ToString());
+
+		Host.Reset();
+		m_Out.GetStringBuilder().Clear();
+		Boot("2.01", "http://elsewhere.example/tht/");
+		Assert.Contains("新しいバージョンが公開されています。", Host.Screen());
+		Assert.DoesNotContain("OpenURL", m_Out.ToString());
 	}
 
 	[Fact]
@@ -49,7 +69,26 @@ public class BootTests : GameTest
 	{
 		WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1/");
 		Application.LoadLevel("Start");
-		Host.Frames(5);
+		Checked();
+		Assert.Contains("バージョン情報の取得に失敗しました。", Host.Screen());
+	}
+
+	[Fact]
+	public void FramesGoOnWhileTheUpdateSiteIsSlow()
+	{
+		var site = new TcpListener(IPAddress.Loopback, 0);	// takes the request and never answers
+		site.Start();
+		WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)site.LocalEndpoint).Port + "/");
+		var clock = Stopwatch.StartNew();
+		Application.LoadLevel("Start");
+		Host.Frames(30);
+		Assert.True(clock.ElapsedMilliseconds < 3000, "the frames waited for the site");
+		Assert.Contains("ライセンス認証に失敗しました。", Host.Screen());
+		Host.Click("button_ok");
+		Host.Frames(3);
+		Assert.False(Host.HasQuit);		// the check is not done yet
+		site.Stop();
+		Checked();
 		Assert.Contains("バージョン情報の取得に失敗しました。", Host.Screen());
 	}
 

@@ -101,19 +101,23 @@ public class NetworkTests : GameTest
 		PeerRoom();
 		Assert.Contains("p_UI_Room(Clone)/playerName: PlayerName", Host.Screen());
 		Assert.Equal("rmu_0", Find("icon_image").GetComponent<RawImage>().texture.name);
+		Assert.DoesNotContain("secret", File.ReadAllText(m_Hosts));   // the list tells only that a password is set
 		Host.Type("passwordField", "wrong");
 		Host.Frames(2);
-		Assert.False(Find("button_EnterRoom").GetComponent<Button>().interactable);
+		Host.Click("button_EnterRoom");
+		Until(() => Host.Screen().Contains("msgText: ネットワーク接続に失敗しました。"));   // the host refused it
+		Assert.False(Network.isClient);
+		Host.Click("button_ok");
 		Join();
 		Assert.True(Network.isClient);
 	}
 
 	[Fact]
-	public void TheRoomCommentGivesPasswordAndIconRankAndAWrongPasswordKeepsJoinOff()
+	public void TheRoomCommentGivesIconRankAndAPasswordRoomWantsOneTyped()
 	{
 		// A host registered before the lobby opens (this process, which then stays out of it).
 		Network.InitializeServer(1, m_Port, false);
-		MasterServer.RegisterHost("ss_tht_2.00", "Room2", "pw=a=b\r\nicon=mrs7\r\n");
+		MasterServer.RegisterHost("ss_tht_2.00", "Room2", "pw=1\r\nicon=mrs7\r\n");
 		Host.Frame();
 		Application.LoadLevel("Title");
 		Host.Frames(2);
@@ -122,10 +126,8 @@ public class NetworkTests : GameTest
 
 		Assert.Contains("p_UI_Room(Clone)/playerName: player", Host.Screen());   // no name: "player"
 		Assert.Equal("mrs_2", Find("icon_image").GetComponent<RawImage>().texture.name);   // rank 7 clamped to 2
-		Host.Type("passwordField", "a");
-		Host.Frames(2);
 		Assert.False(Find("button_EnterRoom").GetComponent<Button>().interactable);
-		Host.Type("passwordField", "a=b");
+		Host.Type("passwordField", "a");
 		Host.Frames(2);
 		Host.Click("button_EnterRoom");
 		Host.Frames(2);
@@ -160,6 +162,11 @@ public class NetworkTests : GameTest
 	public void TheServerKeepsTheSelectionAndBothReadyStartGameWithTheChosenUnits()
 	{
 		var view = EnterSelectAsServer().networkView;
+		Host.Click("optionButton");   // the first to make the option window, in the same frame
+		Host.Frames(2);
+		Assert.False(OptionWindow.Instance.IsClosed());
+		Host.Click("button_ok");
+		Host.Frames(2);
 		view.RPC("RecvData", RPCMode.Server, 1, false, new[] { -1, -1, -1, -1 }, -1, 1, -1);
 		Host.Frames(2);
 		string screen = Host.Screen();

@@ -32,6 +32,9 @@ public class SettingsTests : GameTest
 		Assert.Equal(7, GameSettings.m_UnitData[3].win);
 		Assert.Equal(2, GameSettings.nTotalLose);
 		Assert.True(GameSettings.m_Quests[2].cleared);
+
+		byte[] plain = System.Text.Encoding.UTF8.GetBytes("player_name=Tester=1");
+		Assert.Equal(plain, AES.Decrypt(AES.Encrypt(plain)));	// no padding left behind
 	}
 
 	[Fact]

@@ -114,14 +114,14 @@ public class TitleTests : GameTest
 		Click("button_score");
 		Assert.Equal("9", TextOf("Canvas_Score", "text_numOGame"));
 		Assert.Equal("6", TextOf("Canvas_Score", "text_numOWin"));
-		Assert.Equal("2", TextOf("Canvas_Score", "text_winRate"));		// wins per loss or draw
+		Assert.Equal("66.66666", TextOf("Canvas_Score", "text_winRate"));	// percent of the games won
 		Assert.Equal("博麗 霊夢", TextOf("Canvas_Score", "text_pickedCharName"));	// the player's icon first
 		Assert.Equal("0/20", TextOf("Canvas_Score", "text_upgrade"));
 
 		Click("p_UI_Icon(Clone)", 1);
 		Assert.Equal("霧雨 魔理沙", TextOf("Canvas_Score", "text_pickedCharName"));
 		Assert.Equal("30/100", TextOf("Canvas_Score", "text_upgrade"));		// rank 1: 50 - 20 of 100
-		Assert.Equal("5 3 1 1 4 50 1.5", string.Join(" ", new[] { "numOGame", "numOWin", "numOLose", "numODrow", "numOdead", "numOPoint", "winRate" }
+		Assert.Equal("5 3 1 1 4 50 60", string.Join(" ", new[] { "numOGame", "numOWin", "numOLose", "numODrow", "numOdead", "numOPoint", "winRate" }
 			.Select(n => TextOf("Canvas_Score", "text_char_" + n))));
 		Assert.Equal("mrs_1", Find("Canvas_Score", "rawImage_PickedIcon").GetComponent<RawImage>().texture.name);
 

@@ -127,6 +127,9 @@ public class ToolTests : GameTest
 		Host.Key(KeyCode.W);
 		Host.Frame();
 		Assert.Equal(4f / 60, Vector3.Distance(before, work.look), 4);	// W pans 4 units a second
+		work.SetLook(new Vector3(2, 0, 2));
+		Host.Frame();
+		Assert.Equal(new Vector3(2, 0, 2), work.look);		// kept, and the camera eases toward it
 
 		Host.Reset();
 		Load("CameraMove");
@@ -136,6 +139,9 @@ public class ToolTests : GameTest
 		Host.Axis("Mouse ScrollWheel", 1);
 		Host.Frame();
 		Assert.Equal(17, Camera.main.orthographicSize);
+		Host.Axis("Mouse ScrollWheel", 10);
+		Host.Frame();
+		Assert.Equal(1, Camera.main.orthographicSize);		// no nearer than 1
 	}
 
 	[Fact]
@@ -205,6 +211,19 @@ public class ToolTests : GameTest
 		Vector3[] expected = { Vector3.up, Vector3.right, Vector3.down, -Vector3.right };
 		for (int i = 0; i < 4; i++)
 			Assert.True(Vector3.Distance(expected[i], Quaternion.Inverse(ring.rotation) * ring.GetChild(4 + i).forward) < 1e-3f);
+	}
+
+	[Fact]
+	public void BillboardFacesTheCameraAndPreFrameInfoKeepsLastFramesPose()
+	{
+		Load("Effects");
+		Camera.main.GetComponent<CameraWork>().SetPosition(new Vector3(0, 5, 5));
+		Transform mover = Get("Mover");
+		mover.rotation = Quaternion.Euler(0, 90, 0);
+		Host.Frame();
+		Transform board = Get("Billboard");
+		Assert.True(Vector3.Dot(board.forward, (Camera.main.transform.position - board.position).normalized) > 0.999f);
+		Assert.Equal(90, mover.GetComponent<PreFrameInfo>().rot.y, 3);
 	}
 
 	[Fact]

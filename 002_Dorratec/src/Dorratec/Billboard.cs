@@ -24,8 +24,7 @@ namespace Dorratec {
         // Update is called once per frame
         void Update()
         {
-            // Faces the point mirrored through the world origin, not the target itself.
-            transform.LookAt(-target.position);
+            transform.LookAt(target.position);
         }
     }
 }

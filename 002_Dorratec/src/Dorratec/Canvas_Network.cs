@@ -118,14 +118,16 @@ namespace Dorratec
 						{
 							string[] valTbl	= l.Split( new char[]{'='}, 2 );
 							if( valTbl.Length == 2 )
-								table.Add( valTbl[0], valTbl[1] );
+								table[valTbl[0]] = valTbl[1];
 						}
 						room.strPW			= Utils.GetHashValue<string>(table, "pw", string.Empty);
 						room.strPlayerName	= Utils.GetHashValue<string>(table, "player", "player");
 						string strIconData	= Utils.GetHashValue<string>(table, "icon", "rmu" + 0);	// 最低キーワード+0でデフォルト値
 						if( strIconData.Length > 3 ){
 							room.strIconKey		= strIconData.Substring( 0, 3 );
-							room.nIconRank		= Mathf.Clamp( int.Parse( strIconData.Substring(3) ), 0, Constants.nIconRankUpTable.Length );
+							int nIconRank		= 0;
+							int.TryParse( strIconData.Substring(3), out nIconRank );
+							room.nIconRank		= Mathf.Clamp( nIconRank, 0, Constants.nIconRankUpTable.Length );
 						}
 						m_Rooms.Add(room);
 					}
@@ -174,12 +176,14 @@ namespace Dorratec
 
 						// 接続ボタン
 						HostData joinRoom = null;
+						string strJoinPW = string.Empty;
 						m_Rooms.ForEach( (Room room) =>
 						{
-							room.btnJoin.interactable	= room.strPW == room.fieldPW.text;
+							room.btnJoin.interactable	= room.strPW == string.Empty || room.fieldPW.text != string.Empty;
 							if( ButtonMgr.Instance.Clicked( room.btnJoin, "Next" ) )
 							{
 								joinRoom	= room.hostData;
+								strJoinPW	= room.fieldPW.text;
 								Global.nOthersIconRank	= room.nIconRank;
 							}
 						} );
@@ -187,7 +191,7 @@ namespace Dorratec
 						if( joinRoom != null )
 						{
 							m_eState	= State.CONNECTION_WAIT;
-							Singleton<NetworkMgr>.Instance.Connect( joinRoom );
+							Singleton<NetworkMgr>.Instance.Connect( joinRoom, strJoinPW );
 							break;
 						}
 
@@ -202,13 +206,16 @@ namespace Dorratec
 						if( ButtonMgr.Instance.Clicked( m_btnCreate, "Next" ) )
 						{
 							// すでにサーバは建っている場合は処理しない模様
-							if( !Network.isServer )
+							int nPort;
+							if( !Network.isServer && int.TryParse( GameSettings.strPort, out nPort ) )
 							{
-								if( Singleton<NetworkMgr>.Instance.InitializeServer( 1, int.Parse(GameSettings.strPort) ) )
+								// パスワードはホストが照合する
+								Network.incomingPassword	= GameSettings.strPassword;
+								if( Singleton<NetworkMgr>.Instance.InitializeServer( 1, nPort ) )
 								{
 									string strComment	= string.Empty;
 									strComment			= strComment + "player=" + GameSettings.strPlayerName		+ System.Environment.NewLine;	// プレイヤー名
-									strComment			= strComment + "pw=" + GameSettings.strPassword			+ System.Environment.NewLine;	// パスワード確認用
+									strComment			= strComment + "pw=" + (GameSettings.strPassword != string.Empty ? "1" : string.Empty)	+ System.Environment.NewLine;	// パスワードの有無
 									strComment			= strComment + "icon=" + GameSettings.strIcon + nRank	+ System.Environment.NewLine;	// アイコン
 									string strName		= GameSettings.strRoomName;
 									if( strName == string.Empty ) strName = " ";

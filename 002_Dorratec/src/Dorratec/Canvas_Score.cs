@@ -92,7 +92,7 @@ namespace Dorratec
 
 				float	fPer		= 100.0f;
 				if( data.lose + data.draw != 0 )
-					fPer			= data.win / (float)(data.lose + data.draw);
+					fPer			= 100.0f * data.win / (data.win + data.lose + data.draw);
 				m_textCharWinPer.text	= fPer.ToString();
 			}
 		}
@@ -107,7 +107,7 @@ namespace Dorratec
 			m_textTotalDraw.text	= GameSettings.nTotalDraw.ToString();
 			float	fPerTotal		= 100.0f;
 			if( GameSettings.nTotalLose + GameSettings.nTotalDraw != 0 )
-				fPerTotal			= GameSettings.nTotalWin / (float)(GameSettings.nTotalLose + GameSettings.nTotalDraw);
+				fPerTotal			= 100.0f * GameSettings.nTotalWin / (GameSettings.nTotalWin + GameSettings.nTotalLose + GameSettings.nTotalDraw);
 			m_textTotalWinPer.text	= fPerTotal.ToString();
 
 			// デフォルトのアイコンで初期化

@@ -17,6 +17,7 @@ namespace Dorratec
 		void Awake()
 		{
 			m_Window			= transform.GetChild(0).gameObject.AddComponent<Window>();
+			m_Scrollbar			= Utils.FindChild(transform, "_Scrollbar").GetComponent<Scrollbar>();
 		}
 
 		void Start()
@@ -25,7 +26,6 @@ namespace Dorratec
 			m_btnBack			= Utils.FindChild( transform, "backButton"			).GetComponent<Button>();
 			m_btnEnterGame		= Utils.FindChild( transform, "button_EnterGame"	).GetComponent<Button>();
 			m_imgSelected		= Utils.FindChild(transform, "Selected").GetComponent<Image>();
-			m_Scrollbar			= Utils.FindChild(transform, "_Scrollbar").GetComponent<Scrollbar>();
 			m_ScrollRect		= Utils.FindChild(transform, "ScrollView").GetComponent<ScrollRect>();
 
 			// 部屋情報UI(Resource)

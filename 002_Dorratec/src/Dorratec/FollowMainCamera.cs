@@ -25,6 +25,7 @@ public class FollowMainCamera : MonoBehaviour {
 
       camera.isOrthoGraphic = Camera.main.isOrthoGraphic;
       camera.orthographicSize = Camera.main.orthographicSize;
+      camera.fieldOfView = Camera.main.fieldOfView;
       camera.nearClipPlane = Camera.main.nearClipPlane;
       camera.farClipPlane = Camera.main.farClipPlane;
     }

@@ -1839,7 +1839,7 @@ namespace Dorratec
                                                 }
                                                 break;
                                             case 2:
-                                                if (atkData.unit == -1)
+                                                if (atkData.unit == -1 && null != nearUnit)
                                                 {
                                                     float fDist = Vector3.Distance(Utils.IndexToPosition(nearUnit.GetIndex()), virtualFiring.ToVector());
                                                     nScore = 100 - damage - (int)fDist;
@@ -1866,7 +1866,7 @@ namespace Dorratec
                         highScore = int.MinValue;
                         for (int i = 0; i < routes.Count; i++)
                         {
-                            int score = int.MinValue;
+                            int score = 0;
                             INT3 virtualMove = unit1.GetIndex();
                             dummyMove = routes[i];
                             if (dummyMove.Count > 0)

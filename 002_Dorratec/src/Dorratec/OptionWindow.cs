@@ -49,16 +49,9 @@ namespace Dorratec
             // Window is added to the first child at runtime, and Open, Close and IsClosed all go
             // through it.
             m_Window = (transform.GetChild(0)).gameObject.AddComponent<Window>();
-        }
 
-        // Use this for initialization
-        void Start()
-        {
-            Transform iconParent = Utils.FindChild(transform, "icons");
-
-            // デフォルトアイコン非表示
-            Utils.FindChild(transform, "button_default").gameObject.SetActive(false);
-
+            // Open may come before Start, in the frame that Instance makes the window, so the
+            // controls are found here.
             m_btnOK = Utils.FindChild(transform, "button_ok").GetComponent<Button>();
             m_Scrollbar = Utils.FindChild(transform, "_Scrollbar").GetComponent<Scrollbar>();
             m_SliderBGM = Utils.FindChild(transform, "Slider_BGMVolume").GetComponent<Slider>();
@@ -68,6 +61,15 @@ namespace Dorratec
             m_toggleAA = Utils.FindChild(transform, "Checkbox_antialiasing").GetComponent<Toggle>();
             m_toggleVignetting = Utils.FindChild(transform, "Checkbox_vignetting").GetComponent<Toggle>();
             m_rawImageMainIcon = Utils.FindChild(transform, "icon_Player").GetComponent<RawImage>();
+        }
+
+        // Use this for initialization
+        void Start()
+        {
+            Transform iconParent = Utils.FindChild(transform, "icons");
+
+            // デフォルトアイコン非表示
+            Utils.FindChild(transform, "button_default").gameObject.SetActive(false);
 
             // アイコン生成
             for (int i = 0; i < GameSettings.m_UnitData.Count; ++i)

@@ -25,17 +25,19 @@ namespace Dorratec
 			if( Singleton<SceneMgr>.Instance.IsLoading() )		// 暗転中ならスルー
 				return;
 
+			int nPort;
+			bool bPort = int.TryParse( GameSettings.strPort , out nPort );	// 数字でなければ何もしない
 			switch( m_eState )
 			{
 			case enumState.NORMAL:		// 通常状態
-				if( btnHost )
+				if( btnHost && bPort )
 				{
-					Singleton<NetworkMgr>.Instance.InitializeServer( 1 , int.Parse( GameSettings.strPort ) );
+					Singleton<NetworkMgr>.Instance.InitializeServer( 1 , nPort );
 					m_eState = enumState.CONNECT;
 				}
-				else if( btnClient )
+				else if( btnClient && bPort )
 				{
-					Singleton<NetworkMgr>.Instance.Connect( ip , int.Parse( GameSettings.strPort ) );
+					Singleton<NetworkMgr>.Instance.Connect( ip , nPort );
 					m_eState = enumState.CONNECT;
 				}
 				else if( btnBack || Input.GetKeyDown( KeyCode.Escape ) )

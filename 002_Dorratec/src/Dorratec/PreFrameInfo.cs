@@ -13,10 +13,10 @@ namespace Dorratec
         // Use this for initialization
         void Start()
         {
-            // Seeds the stored value so a read before the first LateUpdate gets the start
-            // position, not zero.
+            // Seeds the stored values so a read before the first LateUpdate gets the start
+            // position and rotation, not zero.
             m_vPosition = this.transform.position;
-            m_vRotation = this.transform.position;
+            m_vRotation = this.transform.eulerAngles;
         }
 	
         void Update()
@@ -31,7 +31,7 @@ namespace Dorratec
         void LateUpdate()
         {
             m_vPosition = this.transform.position;
-            m_vRotation = this.transform.position;
+            m_vRotation = this.transform.eulerAngles;
         }
 
         public Vector3 pos

@@ -68,7 +68,6 @@ namespace Dorratec {
 				while(objectroot.childCount > 0){
 					Transform obj = objectroot.GetChild(0);
 					Add(1, obj.gameObject, Utils.PositionToIndex(obj.position) - new INT3(0,1,0), obj.rotation);
-					obj.gameObject.SetActive(false);
 				}
 
 				// 始めに作ったプレハブを削除
@@ -125,9 +124,9 @@ namespace Dorratec {
 					ret.transform.parent = m_ChipRoot;
 				}
 				ret.gameObject.layer = LayerMask.NameToLayer("Chip");
-				// A collider is added on every call of type 0, so passing an object that already
-				// has one gives it a second.
-				BoxCollider col = ret.gameObject.AddComponent<BoxCollider>();
+				// A chip that already has a collider (a copy made by Uplift) keeps that one.
+				BoxCollider col = ret.GetComponent<BoxCollider>();
+				if(!col) col = ret.gameObject.AddComponent<BoxCollider>();
 				col.center = new Vector3(0, 0.5f, 0);
 				col.size   = new Vector3(1, 1, 1);
 				m_listChip.Add(ret);
@@ -222,9 +221,7 @@ namespace Dorratec {
 					item.StartQuake(speed);
 				} );
 
-				// This reads m_listObj again and not m_listEvent, so objects at this index are
-				// moved a second time.
-				List<StageObject> evList = GetObjects( new INT3(index.x, sy, index.z) );
+				List<StageObject> evList = m_listEvent.FindAll( (StageObject ev) => { return ev.GetIndex() == new INT3(index.x, sy, index.z); } );
 				evList.ForEach( (StageObject ev) => {
 					ev.SetIndex( new INT3(index.x, sy+1, index.z) );
 					ev.StartQuake(speed);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;	// IEnumerator
 using System.IO;	// StreamReader,StreamWriter
 using System.Text;	// Encoding
 
@@ -7,8 +8,10 @@ namespace Dorratec
 	public class StartScene : MonoBehaviour
 	{
 		bool m_bSucceededAuthentication = false;
+		bool m_bCheckedVersion = false;
 
-		void Start()
+		// A coroutine, so frames go on while the update site is asked.
+		IEnumerator Start()
 		{
 			CursorMgr.Instance.SetCursor( CursorMgr.ECursorType.NORMAL );
 
@@ -56,7 +59,8 @@ namespace Dorratec
 			// バージョン情報
 			bool bSucceeded = false;
 			// アクセスするURLを設定して WWW オブジェクトを作成します。
-			WWW www = new WWW( "http://updates.example/tht/version.html" );
+			string site = "http://updates.example/tht/";
+			WWW www = new WWW( site + "version.html" );
 
 			// タイムアウト判定
 			bool bTimeout = false;
@@ -70,6 +74,7 @@ namespace Dorratec
 					bTimeout = true;
 					break;
 				}
+				yield return null;
 			}
 			if( bTimeout == false && www.error == null ) // タイムアウト処理とエラー処理
 			{
@@ -78,8 +83,8 @@ namespace Dorratec
 				// Version
 				string sep = "<separator>";
 				int sepL = text.IndexOf( "<separator>" ) + sep.Length;
-				int sepR = text.IndexOf( "</separator>" , sepL );
-				text = text.Substring( sepL , sepR - sepL );
+				int sepR = sepL < sep.Length ? -1 : text.IndexOf( "</separator>" , sepL );
+				text = sepR < 0 ? string.Empty : text.Substring( sepL , sepR - sepL );	// 区切りが無ければ失敗扱い
 				string[] result = text.Split( new char[] { '\r' , '\n' } , System.StringSplitOptions.RemoveEmptyEntries );
 				
 				if( 2 <= result.Length )
@@ -94,7 +99,9 @@ namespace Dorratec
 					if( "2.00" != ver )
 					{
 						DorratecUI.Instance.MessageBox( "新しいバージョンが公開されています。" + System.Environment.NewLine + "アップデート方法は公式サイトを参照してください。" , false );
-						Application.OpenURL( url );
+						// 公式サイト以外のリンクは開かない
+						if( url.StartsWith( site ) )
+							Application.OpenURL( url );
 					}
 				}
 
@@ -111,12 +118,14 @@ namespace Dorratec
 			{
 				Debug.LogWarning( "WWW Error: " + www.error );
 			}
+			www.Dispose();
 			
 			// タイムアウトやエラー処理
 			if( bSucceeded == false )
 			{
 				DorratecUI.Instance.MessageBox( "バージョン情報の取得に失敗しました。" , false );
 			}
+			m_bCheckedVersion = true;
 		}
 
 
@@ -126,6 +135,10 @@ namespace Dorratec
 		// Update is called once per frame
 		void Update()
 		{
+			// バージョン確認が終わるまで待つ
+			if( !m_bCheckedVersion )
+				return;
+
 			// タイトルを開く
 			if( DorratecUI.Instance.GetNumMessageBoxes() == 0 )
 			{

@@ -151,9 +151,10 @@ namespace Dorratec
 			}
 
 			// A new marker is made when there is none or the current one's name lacks the wanted
-			// resource name. The old one is not destroyed here.
+			// resource name. The old one is destroyed.
 			if (m_rTeamMark != null && !m_rTeamMark.name.Contains(resName) || m_rTeamMark == null)
 			{
+				if (m_rTeamMark != null) Destroy(m_rTeamMark);
 				m_rTeamMark = Instantiate(Resources.Load("Dorratec/" + resName)) as GameObject;
 				m_rTeamMark.transform.parent = transform;
 			}

@@ -98,10 +98,16 @@ namespace Dorratec
             MemoryStream mStream = new MemoryStream(binDec);
             CryptoStream ctStream = new CryptoStream(mStream, decryptor, CryptoStreamMode.Read);
             //暗号化されたデータを復号化する
-            ctStream.Read(binEn, 0, binEn.Length);
+            int nLength = 0;
+            int nRead;
+            while ((nRead = ctStream.Read(binEn, nLength, binEn.Length - nLength)) > 0)
+            {
+                nLength += nRead;
+            }
 
-            // The array keeps the ciphertext length; bytes past the plaintext stay zero, so
-            // callers see a zero-padded result.
+            // The plaintext is shorter than the ciphertext by the padding: only the bytes read are
+            // returned.
+            System.Array.Resize(ref binEn, nLength);
             return binEn;
         }
 
