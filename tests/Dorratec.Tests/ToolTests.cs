@@ -207,7 +207,7 @@ public class ToolTests : GameTest
 		Assert.Equal(270, ring.eulerAngles.z, 2);
 		Host.Frame();
 		controller.SendMessage("SpawnRoundA");
-		// The later burst flies out up, right, down and left in the ring's plane.
+		// The later burst faces up, right, down and left in the ring's plane.
 		Vector3[] expected = { Vector3.up, Vector3.right, Vector3.down, -Vector3.right };
 		for (int i = 0; i < 4; i++)
 			Assert.True(Vector3.Distance(expected[i], Quaternion.Inverse(ring.rotation) * ring.GetChild(4 + i).forward) < 1e-3f);
