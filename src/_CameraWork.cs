@@ -55,8 +55,7 @@ public class _CameraWork : MonoBehaviour
             // Vertical shake is half the horizontal range.
             float val_y = Random.Range(0, shakeVal*0.5f);
             float val_z = Random.Range(0, shakeVal);
-            Vector3 val = new Vector3(val_x, val_y, val_z);
-            MainCamera.transform.position += val;
+            MainCamera.transform.position += new Vector3(val_x, val_y, val_z);
             // Panning input is ignored until the shake has run down.
             this.shakeVal -= 0.1f;
         }

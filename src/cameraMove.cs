@@ -113,11 +113,11 @@ public class cameraMove : MonoBehaviour {
     {
         // Only the fractional part of x feeds the Lerp; Lerp clamps its factor, so from x fraction
         // 0.5 up the horizontal scale is 1.
-        float addX = radian.x % 1.0f;
+        float fracX = radian.x % 1.0f;
 
         // At y = 0.25 and x fraction 0 the horizontal scale is 0.5; it grows to 1 as the fraction
         // reaches 0.5.
-        float ox = Mathf.Cos(radian.x * 3.14f) * Mathf.Lerp((1.0f - (2.0f * radian.y)), 1.0f, 2.0f * addX);
+        float ox = Mathf.Cos(radian.x * 3.14f) * Mathf.Lerp((1.0f - (2.0f * radian.y)), 1.0f, 2.0f * fracX);
         float oy = Mathf.Sin(radian.y * 3.14f);
         float oz = Mathf.Sin(radian.x * 3.14f) * (1.0f - (2.0f * radian.y));
         pos = new Vector3(ox, oy, oz);

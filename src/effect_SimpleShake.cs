@@ -21,17 +21,16 @@ public class effect_SimpleShake : MonoBehaviour {
 	void Update () {
 		if(timer > 0){timer -= Time.deltaTime;
 		}else{
-		float tmpV = 0;
 		// One random value is used on all three axes, so the shake runs along the diagonal.
-		tmpV = Random.Range(shakeVal,-1*shakeVal);
+		float offset = Random.Range(shakeVal,-1*shakeVal);
 		Vector3 p = transform.position;
-		p.x = (pos.x + tmpV);
+		p.x = (pos.x + offset);
 		transform.position = p;
 		p = transform.position;
-		p.y = (pos.y + tmpV);
+		p.y = (pos.y + offset);
 		transform.position = p;
 		p = transform.position;
-		p.z = (pos.z + tmpV);
+		p.z = (pos.z + offset);
 		transform.position = p;
 		timer = this.interval;
 		}

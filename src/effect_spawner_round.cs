@@ -41,12 +41,11 @@ public class effect_spawner_round : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		
-		Vector3 y = transform.eulerAngles;
+		Vector3 prevEuler = transform.eulerAngles;
 		// Faces the camera but keeps the current roll, so the ring angle set in createEffect
 		// survives.
 		transform.LookAt(cameraToLookAt.transform);
-		float r = y.z;
-		transform.eulerAngles = new Vector3(transform.eulerAngles.x,transform.eulerAngles.y,r);
+		transform.eulerAngles = new Vector3(transform.eulerAngles.x,transform.eulerAngles.y,prevEuler.z);
 		
 		clean();
 		if(Move == true)Movef();
@@ -61,9 +60,8 @@ public class effect_spawner_round : MonoBehaviour {
 			// loop, so nothing divides by zero.
 			float pointing_angles = 360f/CreateNumber;
 			pointing_angles = pointing_angles * i;
-			float tmpO = pointing_angles;
 			Vector3 e = transform.eulerAngles;
-			e.z = tmpO;
+			e.z = pointing_angles;
 			transform.eulerAngles = e;
 		
 			

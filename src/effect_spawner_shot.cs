@@ -10,9 +10,7 @@ public class effect_spawner_shot : MonoBehaviour {
 	/// rotation and stays parented to it.
 	/// </summary>
 	public void createEffect(Transform parent){
-		GameObject ins = null;
-		Quaternion q = Quaternion.Euler(parent.eulerAngles);
-		ins = Instantiate(instance, transform.position , q) as GameObject;
+		GameObject ins = Instantiate(instance, transform.position , Quaternion.Euler(parent.eulerAngles)) as GameObject;
 		ins.transform.parent = parent ;
 	}
 	

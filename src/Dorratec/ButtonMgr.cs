@@ -112,11 +112,9 @@ namespace Dorratec
                 return;
             }
 
-            UnityEngine.Events.UnityAction callback = () => { ClickEvent(btn); };
-            btn.onClick.AddListener(callback);
+            btn.onClick.AddListener(() => { ClickEvent(btn); });
 
-            Element element = new Element(btn);
-            m_Buttons.Add(element);
+            m_Buttons.Add(new Element(btn));
         }
 
         private void ClickEvent(Button btn)

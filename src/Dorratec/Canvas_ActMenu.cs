@@ -88,11 +88,11 @@ public class Canvas_ActMenu : MonoBehaviour {
       y1 = Screen.height;
       break;
     case 2:
-      Vector2 size2 =  m_Action.GetComponent<RectTransform>().sizeDelta;
-      x0 = size2.x * 0.5f;
-      x1 = Screen.width - size2.x * 0.5f;
-      y0 = size2.y * 0.5f;
-      y1 = Screen.height - size2.y * 0.5f;
+      Vector2 actionSize =  m_Action.GetComponent<RectTransform>().sizeDelta;
+      x0 = actionSize.x * 0.5f;
+      x1 = Screen.width - actionSize.x * 0.5f;
+      y0 = actionSize.y * 0.5f;
+      y1 = Screen.height - actionSize.y * 0.5f;
       break;
     }
 

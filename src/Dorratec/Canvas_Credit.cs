@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -27,11 +26,6 @@ namespace Dorratec
         ScrollRect m_ScrollRect;//スクロールビュー
         UnityEngine.Object m_CreditResource;//creditのプレハブ
 
-
-        /// <summary>
-        /// Not used in the shown code.
-        /// </summary>
-        private static Action<Credit> ch;
 
         void Awake()
         {

@@ -41,8 +41,7 @@ namespace Dorratec
 
 			if( m_ResultUI.activeSelf )
 			{
-				Vector3 vResult	= Vector3.Lerp( m_textResult.transform.localScale, Vector3.one, 20.0f * Time.deltaTime );
-				m_textResult.transform.localScale = vResult;
+				m_textResult.transform.localScale = Vector3.Lerp( m_textResult.transform.localScale, Vector3.one, 20.0f * Time.deltaTime );
 			}
 		}
 

@@ -86,11 +86,11 @@ namespace Dorratec
 				return;
 
 			int nRank	= 0;
-			GameSettings.UnitData hoge	= GameSettings.m_UnitData.Find( (GameSettings.UnitData obj) => { return obj.key == GameSettings.strIcon; } );
-			if( hoge != null )
+			GameSettings.UnitData iconUnit	= GameSettings.m_UnitData.Find( (GameSettings.UnitData obj) => { return obj.key == GameSettings.strIcon; } );
+			if( iconUnit != null )
 			{
-				nRank						= hoge.GetRank();
-				m_rawImagePlayerIcon.texture	= hoge.GetIconTexture();
+				nRank						= iconUnit.GetRank();
+				m_rawImagePlayerIcon.texture	= iconUnit.GetIconTexture();
 			}
 
 			{

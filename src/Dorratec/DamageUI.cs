@@ -62,8 +62,8 @@ namespace Dorratec
             list.ForEach(obj => {
                 // Data is a class, so this moves the existing entry. Numbers within 0.1 on the XZ
                 // plane are stacked SPACE higher.
-                float l = Vector2.Distance(new Vector2(pos.x, pos.z), new Vector2(obj.pos.x, obj.pos.z));
-                if (l < 0.1f)
+                float distance = Vector2.Distance(new Vector2(pos.x, pos.z), new Vector2(obj.pos.x, obj.pos.z));
+                if (distance < 0.1f)
                 {
                     obj.pos.y += SPACE;
                 }

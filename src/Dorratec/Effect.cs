@@ -32,8 +32,8 @@ public class Effect : MonoBehaviour {
   void Start () {
     //Something like search copy src.
     if( transform.parent ){
-      for( int I = 0; I < transform.parent.childCount; I++ ){
-        Transform t = transform.parent.GetChild(I);
+      for( int i = 0; i < transform.parent.childCount; i++ ){
+        Transform t = transform.parent.GetChild(i);
         // A clone found among its siblings by the "(Clone)" suffix is linked back to its source.
         if( t.name + "(Clone)" == name ){
           Debug.Log( "find!!!!!!" );
@@ -56,10 +56,10 @@ public class Effect : MonoBehaviour {
     if( !m_bIsRoot ){
       Effect eParent = transform.parent.GetComponent<Effect>();
       if( !eParent.m_bIsRoot ){
-        if( (bool)eParent.m_rSrc ){
+        if( eParent.m_rSrc ){
           // Spawns only the missing instances, keeping the count at NUM.
-          int generated2gen = NUM - m_nGeneratedCount;
-          for( int i = 0; i < generated2gen; i++ ){
+          int numToGenerate = NUM - m_nGeneratedCount;
+          for( int i = 0; i < numToGenerate; i++ ){
             //生成
             Vector3 vPos = transform.position;
 
@@ -117,9 +117,9 @@ public class Effect : MonoBehaviour {
     // Adds an Effect to itself and all descendants, depth-first.
     if( !gameObject.GetComponent<Effect>() ) gameObject.AddComponent<Effect>();
     for( int i = 0; i < transform.childCount; i++ ){
-      Effect eBuf = transform.GetChild(i).GetComponent<Effect>();
-      if( !eBuf )eBuf = transform.GetChild(i).gameObject.AddComponent<Effect>();
-      eBuf.AddEffectScript();
+      Effect eChild = transform.GetChild(i).GetComponent<Effect>();
+      if( !eChild )eChild = transform.GetChild(i).gameObject.AddComponent<Effect>();
+      eChild.AddEffectScript();
     }
 
   }

@@ -68,19 +68,19 @@ namespace Dorratec
         {
             m_Stage = GameObject.Find("Stage").AddComponent<Stage>();
             float fMean = 0;
-            int num = 0;
+            int numTopChips = 0;
             for (int i = 0; i < m_Stage.GetNumChips(); i++)
             {
                 INT3 n3Pos = m_Stage.GetChip(i).GetIndex();
                 if (null == m_Stage.GetChip(n3Pos + new INT3(0, 1, 0)))
                 {
                     fMean += n3Pos.y;
-                    num++;
+                    numTopChips++;
                 }
             }
-            if (num > 0)
+            if (numTopChips > 0)
             {
-                fMean /= num;
+                fMean /= numTopChips;
             }
             cameraBasePosition.y = fMean + 1;
 
@@ -502,8 +502,7 @@ namespace Dorratec
                             act.spell = m_nTmpSpell;
                             act.attack = m_n3TmpAtk;
 
-                            Unit u = GetUnit(act.index);
-                            u.SetActData(act.move, act.spell, act.attack);
+                            GetUnit(act.index).SetActData(act.move, act.spell, act.attack);
                         }
                         m_n3TmpGlobalMove.Clear();
                         m_eState = enumGameState.SEL_UNIT;
@@ -853,7 +852,7 @@ namespace Dorratec
                 }
                 m_UnitList.ForEach((Unit unit) =>
                 {
-                    bool b = (m_eState == enumGameState.SEL_UNIT) || (m_eState == enumGameState.SEL_MOVEPOS) || (m_eState == enumGameState.SEL_SPELL) || (m_eState == enumGameState.SEL_ATKPOS) || (m_eState == enumGameState.SET_ACTION) || (m_eState == enumGameState.COMMUNICATE);
+                    bool bPlanning = (m_eState == enumGameState.SEL_UNIT) || (m_eState == enumGameState.SEL_MOVEPOS) || (m_eState == enumGameState.SEL_SPELL) || (m_eState == enumGameState.SEL_ATKPOS) || (m_eState == enumGameState.SET_ACTION) || (m_eState == enumGameState.COMMUNICATE);
                     if (unit.GetSpecialState("Camouflage") && unit.GetTeam() != Global.nPlayerNo)
                     {
                         unit.SetPropertyMode(-1);
@@ -862,7 +861,7 @@ namespace Dorratec
                     {
                         unit.SetPropertyMode(2);
                     }
-                    else if (b && unit.IsReadyToRun() && unit.GetTeam() == Global.nPlayerNo)
+                    else if (bPlanning && unit.IsReadyToRun() && unit.GetTeam() == Global.nPlayerNo)
                     {
                         unit.SetPropertyMode(1);
                     }
@@ -907,7 +906,7 @@ namespace Dorratec
                 }
                 if ((Network.isServer && Network.connections.Length == 0) || !Singleton<NetworkMgr>.Instance.IsConnected())
                 {
-                    if (m_fAwayTimer > 20 && m_eState != enumGameState.COMMUNICATE)
+                    if (m_fAwayTimer > Constants.fAwayTime && m_eState != enumGameState.COMMUNICATE)
                     {
                         SetResult(Result.LOSE);
                     }
@@ -928,7 +927,7 @@ namespace Dorratec
             }
             else
             {
-                if (m_fAwayTimer > 20 && m_eOtherState != enumGameState.COMMUNICATE)
+                if (m_fAwayTimer > Constants.fAwayTime && m_eOtherState != enumGameState.COMMUNICATE)
                 {
                     if (Network.isServer)
                     {
@@ -1098,7 +1097,7 @@ namespace Dorratec
 
                             while (true)
                             {
-                                bool bChanged = true;
+                                bool bSettled = true;
                                 for (int i = 0; i < moveActorList.Count; i++)
                                 {
                                     for (int j = 0; j < m_UnitList.Count; j++)
@@ -1116,12 +1115,12 @@ namespace Dorratec
                                         if (unit2.GetKBFlag() && unit2.GetIndex() == unit1.GetNextGlobalMoveIndex())
                                         {
                                             unit1.SetKBFlag();
-                                            bChanged = false;
+                                            bSettled = false;
                                             continue;
                                         }
                                     }
                                 }
-                                if (bChanged)
+                                if (bSettled)
                                 {
                                     break;
                                 }
@@ -1138,7 +1137,7 @@ namespace Dorratec
                                 }
                             }
                         }
-                        if (m_fTime >= 0.5f)
+                        if (m_fTime >= Constants.fMoveTime)
                         {
                             moveActorList.ForEach((Unit unit) =>
                             {
@@ -2007,8 +2006,7 @@ namespace Dorratec
 
         void Attack(List<INT3> srcRange, int damage, INT3 look)
         {
-            List<Unit> temp = new List<Unit>();
-            Attack(srcRange, damage, look, temp);
+            Attack(srcRange, damage, look, new List<Unit>());
         }
 
         void Attack(List<INT3> srcRange, int damage, INT3 look, List<Unit> rHitUnits)
@@ -2254,15 +2252,15 @@ namespace Dorratec
                 }
             }
 
-            float dist1 = Vector3.Magnitude((toUnit - unitPos).ToVector());
-            float dist2 = Vector3.Magnitude((toWater - unitPos).ToVector());
-            float dist3 = Vector3.Magnitude((toWall - unitPos).ToVector());
+            float distToUnit = Vector3.Magnitude((toUnit - unitPos).ToVector());
+            float distToWater = Vector3.Magnitude((toWater - unitPos).ToVector());
+            float distToWall = Vector3.Magnitude((toWall - unitPos).ToVector());
             INT3 shortestIndex = toWater;
-            if (dist2 > dist3)
+            if (distToWater > distToWall)
             {
                 shortestIndex = toWall;
             }
-            if (Mathf.Min(dist2, dist3) > dist1)
+            if (Mathf.Min(distToWater, distToWall) > distToUnit)
             {
                 shortestIndex = toUnit;
             }

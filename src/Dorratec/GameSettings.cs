@@ -124,7 +124,7 @@ namespace Dorratec
 			finally
 			{
 			}
-			string str2 = string.Empty;
+			string logText = string.Empty;
 			strPlayerName = Utils.GetHashValue(table, "player_name", "Name");
 			strIcon = Utils.GetHashValue(table, "character_icon", "rmu");
 			// Load defaults to 0.5 for BGM volume, while the field starts at 0.1, so the first run
@@ -142,21 +142,21 @@ namespace Dorratec
 			nTotalWin = Utils.GetHashValue(table, "total_win", 0);
 			nTotalLose = Utils.GetHashValue(table, "total_lose", 0);
 			nTotalDraw = Utils.GetHashValue(table, "total_draw", 0);
-			str2 += "player_name = " + strPlayerName + Environment.NewLine;
-			str2 += "character_icon = " + strIcon + Environment.NewLine;
-			str2 += "bgm_volume = " + fBGMVolume + Environment.NewLine;
-			str2 += "se_volume = " + fSEVolume + Environment.NewLine;
-			str2 += "shake_enable = " + bCameraShakeEnable + Environment.NewLine;
-			str2 += "aa_enable = " + bAAEnable + Environment.NewLine;
-			str2 += "vignetting_enable = " + bVignettingEnable + Environment.NewLine;
-			str2 += "room_name = " + strRoomName + Environment.NewLine;
-			str2 += "room_password = ***" + Environment.NewLine;
-			str2 += "room_port = " + strPort + Environment.NewLine;
-			str2 += "penalty = " + nDisconnectPenalty + Environment.NewLine;
-			str2 += "total_game = " + nTotalGame + Environment.NewLine;
-			str2 += "total_win = " + nTotalWin + Environment.NewLine;
-			str2 += "total_lose = " + nTotalLose + Environment.NewLine;
-			str2 += "total_draw = " + nTotalDraw + Environment.NewLine;
+			logText += "player_name = " + strPlayerName + Environment.NewLine;
+			logText += "character_icon = " + strIcon + Environment.NewLine;
+			logText += "bgm_volume = " + fBGMVolume + Environment.NewLine;
+			logText += "se_volume = " + fSEVolume + Environment.NewLine;
+			logText += "shake_enable = " + bCameraShakeEnable + Environment.NewLine;
+			logText += "aa_enable = " + bAAEnable + Environment.NewLine;
+			logText += "vignetting_enable = " + bVignettingEnable + Environment.NewLine;
+			logText += "room_name = " + strRoomName + Environment.NewLine;
+			logText += "room_password = ***" + Environment.NewLine;
+			logText += "room_port = " + strPort + Environment.NewLine;
+			logText += "penalty = " + nDisconnectPenalty + Environment.NewLine;
+			logText += "total_game = " + nTotalGame + Environment.NewLine;
+			logText += "total_win = " + nTotalWin + Environment.NewLine;
+			logText += "total_lose = " + nTotalLose + Environment.NewLine;
+			logText += "total_draw = " + nTotalDraw + Environment.NewLine;
 			for (int i = 0; i < m_UnitData.Count; ++i)
 			{
 				m_UnitData[i].join = Utils.GetHashValue(table, "join_" + m_UnitData[i].key, 0);
@@ -165,21 +165,21 @@ namespace Dorratec
 				m_UnitData[i].draw = Utils.GetHashValue(table, "draw_" + m_UnitData[i].key, 0);
 				m_UnitData[i].dead = Utils.GetHashValue(table, "dead_" + m_UnitData[i].key, 0);
 				m_UnitData[i].point = Utils.GetHashValue(table, "point_" + m_UnitData[i].key, 0);
-				str2 += "join_" + m_UnitData[i].key + " = " + m_UnitData[i].join + Environment.NewLine;
-				str2 += "win_" + m_UnitData[i].key + " = " + m_UnitData[i].win + Environment.NewLine;
-				str2 += "lose_" + m_UnitData[i].key + " = " + m_UnitData[i].lose + Environment.NewLine;
-				str2 += "draw_" + m_UnitData[i].key + " = " + m_UnitData[i].draw + Environment.NewLine;
-				str2 += "dead_" + m_UnitData[i].key + " = " + m_UnitData[i].dead + Environment.NewLine;
-				str2 += "point_" + m_UnitData[i].key + " = " + m_UnitData[i].point + Environment.NewLine;
+				logText += "join_" + m_UnitData[i].key + " = " + m_UnitData[i].join + Environment.NewLine;
+				logText += "win_" + m_UnitData[i].key + " = " + m_UnitData[i].win + Environment.NewLine;
+				logText += "lose_" + m_UnitData[i].key + " = " + m_UnitData[i].lose + Environment.NewLine;
+				logText += "draw_" + m_UnitData[i].key + " = " + m_UnitData[i].draw + Environment.NewLine;
+				logText += "dead_" + m_UnitData[i].key + " = " + m_UnitData[i].dead + Environment.NewLine;
+				logText += "point_" + m_UnitData[i].key + " = " + m_UnitData[i].point + Environment.NewLine;
 			}
 			for (int i = 0; i < m_Quests.Length; ++i)
 			{
 				// A quest is cleared only when its line says so; missing keys load as not cleared.
 				m_Quests[i].cleared = Utils.GetHashValue(table, "quest_" + m_Quests[i].key, false);
-				str2 += "quest_" + m_Quests[i].key + "=" + m_Quests[i].cleared + Environment.NewLine;
+				logText += "quest_" + m_Quests[i].key + "=" + m_Quests[i].cleared + Environment.NewLine;
 			}
 
-			Debug.Log("Load() " + str2);
+			Debug.Log("Load() " + logText);
 			// Volumes are applied to playback only after every value is read.
 			Common.SetBGMVolume(fBGMVolume);
 			Common.SetSEVolume(fSEVolume);

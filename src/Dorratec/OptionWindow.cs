@@ -75,8 +75,8 @@ namespace Dorratec
             for (int i = 0; i < GameSettings.m_UnitData.Count; ++i)
             {
                 // Icons sit 35 apart from x 85, so the third one is at 155.
-                Vector3 posing = new Vector3(85 + i * 35, 0, 0);
-                GameObject obj = Instantiate(Resources.Load("Buff_ins/UI/p_UI_Icon"), posing, Quaternion.identity) as GameObject;
+                Vector3 pos = new Vector3(85 + i * 35, 0, 0);
+                GameObject obj = Instantiate(Resources.Load("Buff_ins/UI/p_UI_Icon"), pos, Quaternion.identity) as GameObject;
                 obj.transform.SetParent(iconParent, false);
                 Icon icon = obj.AddComponent<Icon>();
                 icon.Init(GameSettings.m_UnitData[i].key);

@@ -71,12 +71,9 @@ namespace Dorratec
 			btnHost = btnClient = btnBack = false;
 
 			{
-				int fWidth = Screen.width;
-				int fHeight = Screen.height;
-				
 				// IP Address
-				int centerX = fWidth / 2;
-				int centerY = fHeight / 2;
+				int centerX = Screen.width / 2;
+				int centerY = Screen.height / 2;
 				ip = GUI.TextField( new Rect( centerX - 100, centerY , 200, 30), ip  );
 				centerY += 30;
 

@@ -121,9 +121,9 @@ namespace Dorratec
                 {
                     // Loads the prefab from a Resources folder as "Dorratec/<prefabName>". Each
                     // marker starts on the Range layer.
-                    GameObject tmpParent = (GameObject)GameObject.Instantiate(Resources.Load("Dorratec/" + prefabName));
-                    tmpParent.layer = LayerMask.NameToLayer("Range");
-                    target.Add(tmpParent);
+                    GameObject marker = (GameObject)GameObject.Instantiate(Resources.Load("Dorratec/" + prefabName));
+                    marker.layer = LayerMask.NameToLayer("Range");
+                    target.Add(marker);
                 }
             }
             // 位置設定

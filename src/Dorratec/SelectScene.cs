@@ -141,16 +141,16 @@ namespace Dorratec
 			bool bClick = false;
 
 			// 準備完了ボタン
-			bool bAllSelect = false;
+			bool bUnselected = false;
 			for( int i = 0 ; i < m_nNumUnit + 1 ; i++ )
 			{
 				if( m_nSelectedUnits[ i ] == -1 )
 				{
-					bAllSelect = true;
+					bUnselected = true;
 				}
 			}
 			// すべて選択されていない場合
-			if( bAllSelect && m_nGameMode != 2 )
+			if( bUnselected && m_nGameMode != 2 )
 			{
 				m_bReady = false;
 			}
@@ -300,7 +300,6 @@ namespace Dorratec
 						minDistance = distance;
 					}
 				}
-				int unitIndex = m_Units.FindIndex( unit => unit == m_rDragUnit );
 				if( index != -1 )	// 台座にいる
 				{
 					// 既に置かれているユニットは降ろす
@@ -546,36 +545,36 @@ namespace Dorratec
 					else
 						units.CopyTo( m_ServerData.units , 4 );
 					// 両方選んでいるか判定
-					bool bSelectAll = false;
+					bool bUnselected = false;
 					for( int i = 0 + 0 ; i < 0 + m_ServerData.num + 1 ; i++ )
 					{
-						if( m_ServerData.units[ i ] == -1 ) bSelectAll = true;
+						if( m_ServerData.units[ i ] == -1 ) bUnselected = true;
 					}
 					for( int i = 0 + 4 ; i < 4 + m_ServerData.num + 1 ; i++ )
 					{
-						if( m_ServerData.units[ i ] == -1 ) bSelectAll = true;
+						if( m_ServerData.units[ i ] == -1 ) bUnselected = true;
 					}
 					for( int i = m_ServerData.num + 1 ; i < 4 ; i++ )
 					{
 						m_ServerData.units[ i ] = -1;
 						m_ServerData.units[ i + 4 ] = -1;
 					}
-					if( !bSelectAll && m_ServerData.ready1p && m_ServerData.ready2p )
+					if( !bUnselected && m_ServerData.ready1p && m_ServerData.ready2p )
 						m_ServerData.apply = true;
 				}
 				else
 				{
 					if( m_ServerData.ready1p && m_ServerData.ready2p )
 					{
-						int[] units2 = new int[ GameSettings.m_UnitData.Count ];
-						for( int i = 0 ; i < units2.Length ; i++ )
-							units2[ i ] = i;
-						Utils.Shuffle( units2 );
+						int[] shuffledUnits = new int[ GameSettings.m_UnitData.Count ];
+						for( int i = 0 ; i < shuffledUnits.Length ; i++ )
+							shuffledUnits[ i ] = i;
+						Utils.Shuffle( shuffledUnits );
 						for( int i = 0 + 0 ; i < 0 + 4 ; i++ )
-							m_ServerData.units[ i ] = units2[ i ];
-						Utils.Shuffle( units2 );
+							m_ServerData.units[ i ] = shuffledUnits[ i ];
+						Utils.Shuffle( shuffledUnits );
 						for( int i = 0 + 4 ; i < 4 + 4 ; i++ )
-							m_ServerData.units[ i ] = units2[ i ];
+							m_ServerData.units[ i ] = shuffledUnits[ i ];
 						for( int i = m_ServerData.num + 1 ; i < 4 ; i++ )
 						{
 							m_ServerData.units[ i ] = -1;

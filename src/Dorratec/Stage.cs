@@ -203,20 +203,20 @@ namespace Dorratec {
 			// Goes from the top down so each chip is given y+1 before the cell below is handled;
 			// going upwards, GetChip(y+1) would find the chip just moved.
 			for (int sy = top - 1; sy >= 0; --sy) {
-				StageObject tmp = GetChip(new INT3(index.x, sy, index.z));
-				if(tmp){
+				StageObject chip = GetChip(new INT3(index.x, sy, index.z));
+				if(chip){
 					// 隆起時のエフェクト
 					GameObject effect = Instantiate( Resources.Load ("Dorratec/UpliftDust") ) as GameObject;
-					effect.transform.parent = tmp.transform;
+					effect.transform.parent = chip.transform;
 					effect.transform.localPosition = Vector3.zero;
 
-					tmp.SetIndex(new INT3(index.x, sy+1, index.z));
-					tmp.StartQuake(speed);
+					chip.SetIndex(new INT3(index.x, sy+1, index.z));
+					chip.StartQuake(speed);
 				}
-				List<StageObject> tmpList = GetObjects( new INT3(index.x, sy, index.z) );
+				List<StageObject> objList = GetObjects( new INT3(index.x, sy, index.z) );
 				// The index is updated at once, while StartQuake only moves the transform over the
 				// next frames.
-				tmpList.ForEach( (StageObject item) => {
+				objList.ForEach( (StageObject item) => {
 					item.SetIndex( new INT3(index.x, sy+1, index.z) );
 					item.StartQuake(speed);
 				} );
@@ -328,7 +328,7 @@ namespace Dorratec {
 			if(top){
 				// A chip's position is its base, so the walkable surface is one unit higher; a top
 				// chip at y 2 gives height 3. An empty column gives 0.
-				ret = top.GetPosition().y + 1;
+				ret = top.GetPosition().y + Constants.fChipHeight;
 			}
 			return ret;
 		}

@@ -92,7 +92,7 @@ namespace Dorratec {
 							Add(fixed_pos);
 						}else{
 							// Add on a tile stacks the new one a unit above it.
-							Add(hit.transform.position + new Vector3(0,1,0));
+							Add(hit.transform.position + new Vector3(0,Constants.fChipHeight,0));
 						}
 						break;
 					case enumEditMode.Delete:

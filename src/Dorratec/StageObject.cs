@@ -122,7 +122,7 @@ namespace Dorratec {
 			
 			// The target comes from the current transform, not the index; calling it again while
 			// still rising aims one unit above the point reached mid-move.
-			m_vMoveTo = GetPosition() + new Vector3(0, 1, 0);
+			m_vMoveTo = GetPosition() + new Vector3(0, Constants.fChipHeight, 0);
 		}
 
 		//--------------------------------------------------------------------------------
@@ -142,7 +142,7 @@ namespace Dorratec {
 
 		//--------------------------------------------------------------------------------
 		public Vector3 GetFloor(){
-			return this.gameObject.transform.position + new Vector3(0, 1, 0);
+			return this.gameObject.transform.position + new Vector3(0, Constants.fChipHeight, 0);
 		}
 	}
 }

@@ -15,11 +15,11 @@ namespace Dorratec {
 		public bool Check(string key, float time) {
 			float t = Time.time;
 			
-			bool flag = false;
+			bool found = false;
 			for(int i=0; i < list.Count; ++i){
 				CTime data = list[i];
 				if(key == data.key){
-					flag = true;
+					found = true;
 					// An existing key keeps the interval from its first call; a different time
 					// passed later is ignored.
 					if(data.time <= t - data.timer){
@@ -31,7 +31,7 @@ namespace Dorratec {
 			}
 			
 			// The first call for a key always returns true and starts the interval.
-			if(!flag){
+			if(!found){
 				CTime data = new CTime();
 				data.key = key;
 				data.time = time;

@@ -96,7 +96,7 @@ public class Unit : MonoBehaviour {
 	
 	void OnValidate()
 	{
-		MOBILITY = Mathf.Clamp(MOBILITY, 0, 3);
+		MOBILITY = Mathf.Clamp(MOBILITY, 0, Constants.nMaxMobility);
 		MOVE_DELAY = Mathf.Clamp(MOVE_DELAY, 1, 3);
 		HP = Mathf.Max(HP, 1);
 		SP = Mathf.Max(SP, 0);
@@ -140,25 +140,25 @@ public class Unit : MonoBehaviour {
 		// gaps hide later spells.
 		for (int i = 0; i < 9; i++)
 		{
-			var obj2 = Resources.Load("Dorratec/Spell/Spell_" + id + i.ToString());
-			if (null == obj2)
+			var prefab = Resources.Load("Dorratec/Spell/Spell_" + id + i.ToString());
+			if (null == prefab)
 				break;
 
-			var scri = (Instantiate(obj2) as GameObject).GetComponent<Spell>();
-			scri.transform.parent = transform;
-			m_Spells.Add(scri);
+			var spell = (Instantiate(prefab) as GameObject).GetComponent<Spell>();
+			spell.transform.parent = transform;
+			m_Spells.Add(spell);
 		}
 		
-		var obj3 = Utils.InstantiateGameObject("Buff_ins/effect/char/com/mv00/P_efc_com_mv00_dust");
-		obj3.transform.parent = transform;
+		var dustObj = Utils.InstantiateGameObject("Buff_ins/effect/char/com/mv00/P_efc_com_mv00_dust");
+		dustObj.transform.parent = transform;
 		
-		m_DustEmitter = obj3.transform.GetChild(0).particleEmitter;
+		m_DustEmitter = dustObj.transform.GetChild(0).particleEmitter;
 		m_DustEmitter.emit = false;
 
-		var obj4 = Utils.InstantiateGameObject("Dorratec/MoveSplash");
-		obj4.transform.parent = transform;
+		var splashObj = Utils.InstantiateGameObject("Dorratec/MoveSplash");
+		splashObj.transform.parent = transform;
 
-		m_SplashEmitter = obj4.transform.GetChild(0).particleSystem;
+		m_SplashEmitter = splashObj.transform.GetChild(0).particleSystem;
 		m_SplashEmitter.enableEmission = false;
 
 		m_vPrePos = transform.position;
@@ -209,14 +209,14 @@ public class Unit : MonoBehaviour {
 			var d = (to - from).normalized;
 			// The unit walks at one tile per 0.5 seconds along the horizontal direction;
 			// EndMoveStep later snaps it onto the exact tile.
-			transform.position += d * Utils.GetDeltaTime() / 0.5f;
+			transform.position += d * Utils.GetDeltaTime() / Constants.fMoveTime;
 			m_vLookTo = to;
 			break;
 		}
 			
 		case enumState.KB:
-			var from2 = Utils.IndexToGroundPosition(m_n3KBIndex);
-			transform.position = Vector3.Lerp(transform.position, from2, 10.0f * Utils.GetDeltaTime());
+			var kbPos = Utils.IndexToGroundPosition(m_n3KBIndex);
+			transform.position = Vector3.Lerp(transform.position, kbPos, 10.0f * Utils.GetDeltaTime());
 			break;
 			
 		case enumState.ATTACK:
@@ -227,7 +227,7 @@ public class Unit : MonoBehaviour {
 		{
 			// Gravity matches m_fGravity; it runs in every state, so jumps and falls also apply
 			// during knockback and attacks.
-			m_vVelocity.y += -39.2f * Utils.GetDeltaTime();
+			m_vVelocity.y += -m_fGravity * Utils.GetDeltaTime();
 
 			var p = transform.position;
 			p += m_vVelocity * Utils.GetDeltaTime();
@@ -294,8 +294,8 @@ public class Unit : MonoBehaviour {
 		
 		// UI
 		{
-			int teamIndex = 0;
-			if (Global.nPlayerNo != m_nTeam) teamIndex = 1;
+			int teamIndex = Team.ONE;
+			if (Global.nPlayerNo != m_nTeam) teamIndex = Team.TWO;
 			var p = Utils.IndexToPosition(GetIndex());
 			if (m_rStage) p.y = m_rStage.GetHeight(p);
 			m_UI.SetTeam(teamIndex, p);
@@ -390,13 +390,13 @@ public class Unit : MonoBehaviour {
 			n3ArrowList.Add(m_n3Index);
 			n3ArrowList.AddRange(globalMove);
 
-			m_UI.SetLine(0, n3ArrowList);
+			m_UI.SetLine(Line.MOVE, n3ArrowList);
 
-			List<INT3> n3ArrowList2 = new List<INT3>();
-			n3ArrowList2.Add(n3ArrowList[n3ArrowList.Count - 1]);
+			List<INT3> n3AttackArrowList = new List<INT3>();
+			n3AttackArrowList.Add(n3ArrowList[n3ArrowList.Count - 1]);
 			if (m_nUseSpell != -1)
-				n3ArrowList2.Add(globalAtk);
-			m_UI.SetLine(1, n3ArrowList2);
+				n3AttackArrowList.Add(globalAtk);
+			m_UI.SetLine(Line.ATK, n3AttackArrowList);
 		}
 	}
 	
@@ -632,8 +632,7 @@ public class Unit : MonoBehaviour {
 
 		// The unit gains half the net damage taken as SP, rounded down; healing gives a negative
 		// value, so 30 healing costs 15 SP, with SetSP keeping it at 0 or above.
-		int add = Mathf.FloorToInt((float)m_nTotalDamage * 0.5f);
-		SetSP(GetSP() + add);
+		SetSP(GetSP() + Mathf.FloorToInt(m_nTotalDamage * 0.5f));
 		
 		m_nTotalDamage = 0;
 	}
@@ -849,8 +848,8 @@ public class Unit : MonoBehaviour {
 
 	public void HideArrowUI()
 	{
-		m_UI.SetLine(0, new List<INT3>());
-		m_UI.SetLine(1, new List<INT3>());
+		m_UI.SetLine(Line.MOVE, new List<INT3>());
+		m_UI.SetLine(Line.ATK, new List<INT3>());
 	}
 	
 	public void SetSpecialState(string key)

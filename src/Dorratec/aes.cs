@@ -60,9 +60,7 @@ namespace Dorratec
             ctStream.FlushFinalBlock();
 
             //暗号化したバイナリデータを復号ストリームから取り出す
-            byte[] binEnc = mStream.ToArray();
-
-            return binEnc;
+            return mStream.ToArray();
 
         }
         
