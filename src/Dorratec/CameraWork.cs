@@ -144,12 +144,12 @@ namespace Dorratec {
         //==================================================
         // シェイク機能が使えるかどうか
         //==================================================
-        public void SetShakeEnabke(bool flag)
+        public void SetShakeEnable(bool flag)
         {
             m_bShakeEnable = flag;
         }
 
-        public bool GetShakeEnabke()
+        public bool GetShakeEnable()
         {
             return m_bShakeEnable;
         }

@@ -51,7 +51,7 @@ namespace Dorratec
 
 			m_Icons.ForEach( (Icon icon) =>
 			{
-				if( icon.IsCliecked() )
+				if( icon.IsClicked() )
 					Set( icon.GetKey() );
 			});
 	

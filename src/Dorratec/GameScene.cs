@@ -1613,7 +1613,7 @@ namespace Dorratec
                     {
                         m_UnitList.ForEach((Unit unit) =>
                         {
-                            unit.ReduceSpechalState();
+                            unit.ReduceSpecialState();
                         });
                         m_UnitList.ForEach((Unit unit) =>
                         {

@@ -36,7 +36,7 @@ public class Icon : MonoBehaviour {
 	}
 
   //クリックしている？
-  public bool IsCliecked(){
+  public bool IsClicked(){
     if( m_Btn ){
       return ButtonMgr.Instance.Clicked( m_Btn, "Next" );
     }

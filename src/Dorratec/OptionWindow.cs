@@ -100,7 +100,7 @@ namespace Dorratec
                 // m_listIcons was filled from this same list in Start, so the two counts must
                 // match.
                 Icon icon = m_listIcons[i];
-                if (icon.IsCliecked())
+                if (icon.IsClicked())
                 {
                     // The icon cannot be changed during a match, and a message is shown instead.
                     if (NetworkMgr.Instance.IsConnected()) {

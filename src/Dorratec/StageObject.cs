@@ -12,7 +12,7 @@ namespace Dorratec {
 		public int DURATION = -1;
 
 		// 隆起中ならtrue
-		private bool m_bQuale = false;
+		private bool m_bQuake = false;
 		// 隆起中移動先
 		private Vector3 m_vMoveTo = Vector3.zero;
 		// 隆起時のスピード
@@ -77,7 +77,7 @@ namespace Dorratec {
 					Destroy();
 				}
 		        m_fBreakTime += Utils.GetDeltaTime();
-			} else if(m_bQuale){
+			} else if(m_bQuake){
 				Vector3 pos = transform.position;
 				
 				pos.x = m_vMoveTo.x + Random.Range(-0.1f, 0.1f);
@@ -87,7 +87,7 @@ namespace Dorratec {
 				// Movement stops exactly at the target, so an overshoot is never kept.
 				if(m_vMoveTo.y <= pos.y){
 					pos = m_vMoveTo;
-					m_bQuale = false;
+					m_bQuake = false;
 				}
 				
 				transform.position = pos;
@@ -117,7 +117,7 @@ namespace Dorratec {
 		//--------------------------------------------------------------------------------
 		public void StartQuake(float speed)
 		{
-			m_bQuale = true;
+			m_bQuake = true;
 			m_fQuakeSpeed = speed;
 			
 			// The target comes from the current transform, not the index; calling it again while

@@ -887,7 +887,7 @@ public class Unit : MonoBehaviour {
 		}
 	}
 	
-	public void ReduceSpechalState()
+	public void ReduceSpecialState()
 	{
 		// A stopped unit only counts down Stop and TheWorld; every other state, and fever damage,
 		// is frozen.

@@ -23,7 +23,7 @@ namespace Dorratec
 		GameObject m_CharPropertyM = null;
 		GameObject m_CharPropertyL = null;
 		int m_nPropertyMode = 0;
-		Vector2 m_fOriginalSizeS, m_fOriginalSizeM, m_fOriginalSizeL;
+		Vector2 m_vOriginalSizeS, m_vOriginalSizeM, m_vOriginalSizeL;
 		int m_nHP = 0, m_nSP = 0, m_nDelay = 0, m_nSpell = 0;
 
 		/// <summary>
@@ -51,8 +51,8 @@ namespace Dorratec
 		/// </summary>
 		void Start()
 		{
-			m_fOriginalSizeS = m_CharPropertyS.transform.FindChild("HPBar").GetComponent<RectTransform>().sizeDelta;
-			m_fOriginalSizeL = m_CharPropertyL.transform.FindChild("HPBar").GetComponent<RectTransform>().sizeDelta;
+			m_vOriginalSizeS = m_CharPropertyS.transform.FindChild("HPBar").GetComponent<RectTransform>().sizeDelta;
+			m_vOriginalSizeL = m_CharPropertyL.transform.FindChild("HPBar").GetComponent<RectTransform>().sizeDelta;
 			m_CharPropertyL.transform.FindChild("charName").GetComponent<UI::Text>().text = m_Unit.NAME;
 			m_CharPropertyL.transform.FindChild("MaxHP").GetComponent<UI::Text>().text = m_Unit.HP.ToString();
 			m_CharPropertyL.transform.FindChild("MaxSP").GetComponent<UI::Text>().text = m_Unit.SP.ToString();
@@ -94,10 +94,10 @@ namespace Dorratec
 				m_nDelay = m_Unit.GetMoveDelay();
 				m_nSpell = m_Unit.GetUseSpellIndex();
 
-				m_CharPropertyS.transform.FindChild("HPBar").GetComponent<RectTransform>().sizeDelta = new Vector2(m_fOriginalSizeS.x * gaugeHP, m_fOriginalSizeS.y);
-				m_CharPropertyS.transform.FindChild("SPBar").GetComponent<RectTransform>().sizeDelta = new Vector2(m_fOriginalSizeS.x * gaugeSP, m_fOriginalSizeS.y);
-				m_CharPropertyL.transform.FindChild("HPBar").GetComponent<RectTransform>().sizeDelta = new Vector2(m_fOriginalSizeL.x * gaugeHP, m_fOriginalSizeL.y);
-				m_CharPropertyL.transform.FindChild("SPBar").GetComponent<RectTransform>().sizeDelta = new Vector2(m_fOriginalSizeL.x * gaugeSP, m_fOriginalSizeL.y);
+				m_CharPropertyS.transform.FindChild("HPBar").GetComponent<RectTransform>().sizeDelta = new Vector2(m_vOriginalSizeS.x * gaugeHP, m_vOriginalSizeS.y);
+				m_CharPropertyS.transform.FindChild("SPBar").GetComponent<RectTransform>().sizeDelta = new Vector2(m_vOriginalSizeS.x * gaugeSP, m_vOriginalSizeS.y);
+				m_CharPropertyL.transform.FindChild("HPBar").GetComponent<RectTransform>().sizeDelta = new Vector2(m_vOriginalSizeL.x * gaugeHP, m_vOriginalSizeL.y);
+				m_CharPropertyL.transform.FindChild("SPBar").GetComponent<RectTransform>().sizeDelta = new Vector2(m_vOriginalSizeL.x * gaugeSP, m_vOriginalSizeL.y);
 
 				// Shown when GetSpell returns nothing for the current index.
 				string spellName = "待機";
