@@ -13,8 +13,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J9-J13. Where a job needs both peers, the other one is a Player process (built beside the tests)
-// driven through its standard input; everything else goes through Host alone.
+// Online play: lobby, Select, network battle, chat and direct connect. Where a job needs both
+// peers, the other one is a Player process (built beside the tests) driven through its standard
+// input; everything else goes through Host alone.
 public class NetworkTests : GameTest
 {
 	readonly string m_Hosts = Path.GetTempFileName();
@@ -134,7 +135,7 @@ public class NetworkTests : GameTest
 		Assert.Equal(2, Global.nOthersIconRank);
 	}
 
-	// P2P's host goes to Select as the server (J13), where it keeps the selection.
+	// P2P's host goes to Select as the server, where it keeps the selection.
 	GameObject EnterSelectAsServer()
 	{
 		Application.LoadLevel("P2P");

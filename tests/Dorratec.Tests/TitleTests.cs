@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J3-J7: the Title scene's menu and its windows, driven as a player clicks them.
+// The Title scene's menu and its windows, driven as a player clicks them.
 public class TitleTests : GameTest
 {
 	public TitleTests()
